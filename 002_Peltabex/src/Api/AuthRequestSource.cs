@@ -1,0 +1,12 @@
+namespace Peltabex.Api
+{
+	public enum AuthRequestSource
+	{
+		RestoreFromToken,
+		RestoreFromGuestPass,
+		RestoreFromDebugToken,
+		SignIn,
+		SignUpGuestPass,
+		SwitchAccount
+	}
+}

@@ -1,0 +1,8 @@
+namespace Peltabex.Api
+{
+	public enum AuthResponseStatus {
+		Success,
+		SuccessPendingChallenge,
+		Failure
+	}
+}

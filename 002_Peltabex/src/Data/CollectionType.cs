@@ -1,0 +1,8 @@
+namespace Peltabex.Data
+{
+	public enum CollectionType
+	{
+		Deal,
+		Case
+	}
+}

@@ -1,0 +1,10 @@
+namespace Peltabex.Data
+{
+	/// <summary>
+	/// Contact edge type.
+	/// </summary>
+	public enum ContactEdgeType
+	{
+		People
+	}
+}

@@ -1,0 +1,8 @@
+namespace Peltabex.Data
+{
+	public enum ContactType
+	{
+		ContactTypePerson,
+		ContactTypeCompany
+	}
+}

@@ -1,0 +1,7 @@
+namespace Peltabex.Data
+{
+	public interface ISubject: IKeyable
+	{
+		string SubjectDescription { get; }
+	}
+}

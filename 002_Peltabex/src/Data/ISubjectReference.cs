@@ -1,0 +1,7 @@
+namespace Peltabex.Data
+{
+	public interface ISubjectReference
+	{
+		ISubject Subject { get; }
+	}
+}

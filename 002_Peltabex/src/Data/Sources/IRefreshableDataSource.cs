@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+
+namespace Peltabex.Data.Sources
+{
+	/// <summary>
+	/// Data source that can be refreshed.
+	/// </summary>
+	public interface IRefreshableDataSource
+	{
+		bool CanRefresh { get; }
+		Task Refresh ();
+	}
+}

@@ -1,0 +1,12 @@
+namespace Peltabex.Data
+{
+	public enum TaskDueDateTimeFrame
+	{
+		Overdue,
+		Today,
+		Tomorrow,
+		ThisWeek,
+		NextWeek,
+		Future
+	}
+}

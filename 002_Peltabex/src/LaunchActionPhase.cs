@@ -1,0 +1,11 @@
+namespace Peltabex
+{
+	/// <summary>
+	/// Launch action phase.
+	/// </summary>
+	public enum LaunchActionPhase
+	{
+		Connected,
+		Authenticated
+	}
+}

@@ -1,0 +1,4 @@
+namespace Peltabex.Lib
+{
+    public delegate void GenericEventHandler<T>(object sender, GenericEventArgs<T> args);
+}

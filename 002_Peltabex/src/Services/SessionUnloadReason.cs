@@ -1,0 +1,11 @@
+namespace Peltabex.Services
+{
+	/// <summary>
+	/// Session unload reason.
+	/// </summary>
+	public enum SessionUnloadReason
+	{
+		SignOut,
+		SwitchAccount
+	}
+}

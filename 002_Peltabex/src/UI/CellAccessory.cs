@@ -1,0 +1,10 @@
+namespace Peltabex.UI
+{
+	public enum CellAccessory
+	{
+		None = 0,
+		DisclosureIndicator = 1,
+		Checkmark = 2
+	}
+
+}

@@ -1,0 +1,11 @@
+namespace Peltabex.UI
+{
+	/// <summary>
+	/// Gradient orientation.
+	/// </summary>
+	public enum GradientOrientation
+	{
+		Vertical,
+		Horizontal
+	}
+}

@@ -1,0 +1,10 @@
+namespace Peltabex.UI
+{
+	/// <summary>
+	/// Basic command set for a view renderer.
+	/// </summary>
+	public interface IEnhancedWebViewRenderer
+	{
+		void Eval (string javascript);
+	}
+}

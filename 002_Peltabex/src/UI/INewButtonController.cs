@@ -1,0 +1,7 @@
+namespace Peltabex.UI
+{
+	public interface INewButtonController
+	{
+		bool Visible { get; set; } 
+	}
+}

@@ -1,0 +1,11 @@
+namespace Peltabex.UI
+{
+	public enum NavigationType
+	{
+		LoadHtml,
+		LinkActivated,
+		FormSubmitted,
+		Reload,
+		History
+	}
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Peltabex.UI
+{
+    public class PostalCodeKeyboardEffect : RoutingEffect
+    {
+        public PostalCodeKeyboardEffect() : base("Peltabex.PostalCodeKeyboardEffect")
+        {
+        }
+    }
+}

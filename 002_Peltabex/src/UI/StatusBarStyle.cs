@@ -1,0 +1,8 @@
+namespace Peltabex.UI
+{
+	public enum StatusBarStyle
+	{
+		Dark,
+		Light
+	}
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Peltabex.UI
+{
+    /// <summary>
+    /// An empty page.
+    /// </summary>
+    public class TagSearchPage : ContentPage
+    {
+        public TagSearchPage()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Peltabex.UI
+{
+    public class UnderlinedTextEffect : RoutingEffect
+    {
+        public UnderlinedTextEffect() : base("Peltabex.UnderlinedText")
+        {
+        }
+    }
+}
