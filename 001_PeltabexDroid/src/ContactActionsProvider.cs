@@ -8,6 +8,9 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Peltabex.Data;
+using Task = System.Threading.Tasks.Task;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Peltabex.Droid.ContactActionsProvider))]
 
 namespace Peltabex.Droid
 {

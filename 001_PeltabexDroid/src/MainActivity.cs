@@ -23,9 +23,7 @@ using FFImageLoading.Forms.Platform;
 using Autofac;
 
 using Peltabex.Lib;
-using Peltabex.Mobile;
 using Serilog;
-using Peltabex.Droid.Services;
 using Peltabex.Services;
 using Peltabex.UI;
 using Peltabex.Droid.Views;
@@ -39,6 +37,7 @@ using Plugin.Share.Abstractions;
 [assembly: UsesPermission(Android.Manifest.Permission.WriteContacts)]
 [assembly: UsesPermission(Android.Manifest.Permission.GetAccounts)]
 [assembly: UsesPermission(Android.Manifest.Permission.PostNotifications)]
+[assembly: ResolutionGroupName("Peltabex")]
 
 namespace Peltabex.Droid
 {
@@ -88,7 +87,7 @@ namespace Peltabex.Droid
             // through INewButtonController.
             builder.RegisterInstance(this).As<INewButtonController>().ExternallyOwned();
 
-            var app = new global::Peltabex.Mobile.App(builder);
+            var app = new global::Peltabex.App(builder);
 
             Logger.Trace();
 

@@ -71,7 +71,7 @@ namespace Peltabex
         }
 
         [SuppressMessage("csharpsquid", "S3245")]
-        private readonly Serilog.ILogger Logger = Log.ForContext<App>();
+        private readonly Serilog.ILogger Logger = Serilog.Log.ForContext<App>();
 
         /// <summary>
         /// Parameterised form of RestoreSessionPending, so the AuthResponse reaches the

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading.Tasks;
+using Peltabex.Services;
 
 namespace Peltabex
 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Autofac;
 using AutofacSerilogIntegration;
 using Peltabex.Services;
 using Serilog;

@@ -5,6 +5,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.BorderlessButtonEffect), "BorderlessButton")]
+
 namespace Peltabex.Droid.Effects
 {
     public class BorderlessButtonEffect : PlatformEffect

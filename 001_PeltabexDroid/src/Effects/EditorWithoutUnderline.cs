@@ -4,6 +4,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.EditorWithoutUnderline), "EditorWithoutUnderline")]
+
 namespace Peltabex.Droid.Effects
 {
     public class EditorWithoutUnderline: PlatformEffect

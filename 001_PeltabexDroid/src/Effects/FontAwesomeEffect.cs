@@ -5,6 +5,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.FontAwesomeEffect), "FontAwesome")]
+
 namespace Peltabex.Droid.Effects
 {
     public class FontAwesomeEffect : PlatformEffect

@@ -4,6 +4,8 @@ using Peltabex.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.MaxLinesEffect), "MaxLinesEffect")]
+
 namespace Peltabex.Droid.Effects
 {
     public class MaxLinesEffect : PlatformEffect

@@ -3,6 +3,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.PostalCodeKeyboardEffect), "PostalCodeKeyboardEffect")]
+
 namespace Peltabex.Droid.Effects
 {
     public class PostalCodeKeyboardEffect : PlatformEffect

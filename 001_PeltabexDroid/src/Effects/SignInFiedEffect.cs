@@ -2,6 +2,8 @@ using Peltabex.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.SignInFiedEffect), "SignInField")]
+
 namespace Peltabex.Droid.Effects
 {
     public class SignInFiedEffect : PlatformEffect

@@ -7,6 +7,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(Peltabex.Droid.Effects.UnderlinedTextEffect), "UnderlinedText")]
+
 namespace Peltabex.Droid.Effects
 {
     public class UnderlinedTextEffect : PlatformEffect

@@ -1,6 +1,8 @@
 using Android.Content;
 using Android.Views;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TextCell), typeof(Peltabex.Droid.Renderers.AutomationTextCellRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     public class AutomationTextCellRenderer : Xamarin.Forms.Platform.Android.TextCellRenderer

@@ -6,6 +6,8 @@ using Peltabex.UI;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.NavigationPage), typeof(Peltabex.Droid.Renderers.BackOverrideNavigationPageRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     /// <summary>

@@ -5,6 +5,7 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Xamarin.Forms;
+using DatePicker = Android.Widget.DatePicker;
 
 namespace Peltabex.Droid.Renderers
 {

@@ -3,6 +3,8 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Peltabex.Droid.Renderers.DateTimePopup))]
+
 namespace Peltabex.Droid.Renderers
 {
     public class DateTimePopup : Peltabex.UI.IDateTimePopup

@@ -4,6 +4,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using EditorRenderer = Xamarin.Forms.Platform.Android.EditorRenderer;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Peltabex.UI.EnhancedEditor), typeof(Peltabex.Droid.Renderers.EnhancedEditorRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     public class EnhancedEditorRenderer : EditorRenderer

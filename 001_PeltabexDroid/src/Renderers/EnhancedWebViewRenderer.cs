@@ -11,6 +11,8 @@ using Xamarin.Forms.Platform.Android;
 using Uri = System.Uri;
 using WebView = Android.Webkit.WebView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Peltabex.UI.EnhancedWebView), typeof(Peltabex.Droid.Renderers.EnhancedWebViewRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     /// <summary>
@@ -181,7 +183,7 @@ namespace Peltabex.Droid.Renderers
                     }
 
                     // When the controller returns true, the WebView does not load the URL.
-                    return renderer.Controller.HandleNavigation(new Uri(request.Url.ToString()), NavigationType.LinkClicked);
+                    return renderer.Controller.HandleNavigation(new Uri(request.Url.ToString()), NavigationType.LinkActivated);
                 }
 
                 // If the renderer has been collected, the WebView loads the URL normally.

@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Peltabex.UI.GradientContentView), typeof(Peltabex.Droid.Renderers.GradientContentViewRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     /// <summary>

@@ -11,6 +11,8 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Peltabex.UI.HyperlinkLabel), typeof(Peltabex.Droid.Renderers.HyperlinkLabelRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     public class HyperlinkLabelRenderer : ViewRenderer<HyperlinkLabel, TextView>

@@ -9,6 +9,8 @@ using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 using ListView = Android.Widget.ListView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Peltabex.UI.Forms.PeltabexTableView), typeof(Peltabex.Droid.Renderers.PeltabexTableViewRenderer))]
+
 namespace Peltabex.Droid.Renderers
 {
     class PeltabexTableViewRenderer : TableViewRenderer

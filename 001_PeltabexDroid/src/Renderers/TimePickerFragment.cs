@@ -5,6 +5,7 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Xamarin.Forms;
+using TimePicker = Android.Widget.TimePicker;
 
 namespace Peltabex.Droid.Renderers
 {

@@ -10,6 +10,8 @@ namespace Peltabex.Data
     // get the last comment chronologically
     public Comment Last => Count > 0 ? this[Count - 1] : null;
 
+    public static readonly CommentList Empty = new CommentList();
+
     /// <summary>
     /// Converts our dynamic object to a JObject instead of serializing our types.  We want to provide the raw JObject so
     /// future properties are not lost

@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 
 using Peltabex.Lib;
-using Peltabex.Data.Extensions;
 using PhoneNumbers;
 using Splat;
 

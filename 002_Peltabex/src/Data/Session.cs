@@ -4,8 +4,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 
 using Peltabex.Lib;
-using Peltabex.Lib.Serialization;
-using Peltabex.Data.Extensions;
 
 // Namespaces
 namespace Peltabex.Data

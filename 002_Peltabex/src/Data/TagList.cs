@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 
-using Peltabex.Data.Extensions;
 
 using Newtonsoft.Json.Linq;
 

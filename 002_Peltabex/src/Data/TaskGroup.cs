@@ -42,7 +42,7 @@ namespace Peltabex.Data
     
     public TaskGroup(JObject data)
     {
-      if (data.TryGetValue("frame", out var val)) TimeFrame = val.Value<string>().FromApiString();
+      if (data.TryGetValue("frame", out var val)) TimeFrame = TakDueDateTimeFrameExtensions.FromApiString(val.Value<string>());
       if (data.TryGetValue("has_more", out val)) HasMore = val.Value<bool>();
       if (data.TryGetValue("total", out val)) _total = val.Value<int>();
       // Each cursor part is optional, and any part that is missing is simply left out of the next

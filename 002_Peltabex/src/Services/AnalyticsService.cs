@@ -61,7 +61,7 @@ namespace Peltabex.Services
 
             MessengeHub.Subscribe<SessionLoadedMessage>(obj =>
             {
-                Track(AnalyticsEvent.LoadSession, new Dictionary<string, string>()
+                Track(AnalyticsEvent.CreateSession, new Dictionary<string, string>()
                 {
                     { "Source", obj.Source.ToString() },
                 });
@@ -74,7 +74,7 @@ namespace Peltabex.Services
 
             MessengeHub.Subscribe<AuthenticationFailureMessage>(obj =>
             {
-                Track(AnalyticsEvent.AuthErrorInvalidCredentials, new Dictionary<string, string>()
+                Track(AnalyticsEvent.AuthenticationFailure, new Dictionary<string, string>()
                 {
                     { "Source", obj.Source.ToString() },
                 });

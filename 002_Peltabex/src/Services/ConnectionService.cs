@@ -1,7 +1,5 @@
 using Peltabex.Api;
-using Peltabex.Api.Services;
 using Peltabex.Lib;
-using Peltabex.Models;
 using Plugin.Connectivity.Abstractions;
 using Serilog;
 using Stateless;

@@ -1,8 +1,6 @@
 using Peltabex.Api;
-using Peltabex.Api.Services;
 using Peltabex.Data;
 using Peltabex.Lib;
-using Peltabex.Models;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -10,6 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Newtonsoft.Json;
 using PhoneNumbers;
 using Serilog;

@@ -291,7 +291,7 @@ namespace Peltabex.Services
             try
             {
                 AuthResponse response = await AuthenticateCredentials(request.Credentials);
-                if (response.Status == AuthStatus.Authenticated)
+                if (response.Status == AuthResponseStatus.Success)
                 {
                     await StateMachine.FireAsync(authenticationSuccessTrigger, request, response);
                 }else{

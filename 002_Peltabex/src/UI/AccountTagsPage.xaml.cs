@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Peltabex.Lib;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Peltabex.UI
 {	

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Xamarin.Forms;
 using Peltabex.Data;
 using Peltabex.Data.Sources;
@@ -123,8 +124,7 @@ namespace Peltabex.UI
 		}
 
 		/// <summary>
-		/// The avatar is set here instead of by binding because it needs a Uri built from the
-		/// user's AvatarUrl string; a null or malformed value throws.
+		/// The avatar is set here instead of by binding, from the user's AvatarUrl string.
 		/// </summary>
 		protected override void OnBindingContextChanged()
 		{
@@ -133,9 +133,7 @@ namespace Peltabex.UI
 			var userView = BindingContext as UserCellView;
 			if (userView == null) return;
 
-			imageView.Source = new UriImageSource {
-				Uri = new Uri(userView.User.AvatarUrl)
-			};
+			imageView.Source = userView.User.AvatarUrl;
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Acr.UserDialogs;
 using Peltabex.Api;
 using Peltabex.Data;
@@ -186,12 +187,11 @@ namespace Peltabex.UI
 
             using (var httpClient = BuildClient(uri))
             {      
-                // StringContent rejects null, so a null Name or AccountUrl fails here before any
-                // request is made.
+                // StringContent rejects null, so the optional Name and AccountUrl go as empty.
                 var form = new MultipartFormDataContent();
-                form.Add(new StringContent(Name), "Name");
+                form.Add(new StringContent(Name ?? ""), "Name");
                 form.Add(new StringContent(Email), "Email");
-                form.Add(new StringContent(AccountUrl), "AccountUrl");
+                form.Add(new StringContent(AccountUrl ?? ""), "AccountUrl");
                 form.Add(new StringContent(App.Env.Platform), "Platform");
                 form.Add(new StringContent(App.Env.FullVersion), "Version");
                 form.Add(new StringContent(DraftFeedbackText), "Body");

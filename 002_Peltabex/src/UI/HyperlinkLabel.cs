@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Peltabex.Mobile.Native.Text;
 
 namespace Peltabex.UI
 {

@@ -78,7 +78,7 @@ namespace Peltabex.UI
 
 		public static void RemoveAllMatches<T>(this INavigation navigation, NavigationPageMatch<T> matcher) where T: Page
 		{
-			navigation.RemoveAllMatches((Page page) => page is T && matcher(page as T));
+			navigation.RemoveAllMatches((NavigationPageMatch)((Page page) => page is T && matcher(page as T)));
 		}
 	}
 }

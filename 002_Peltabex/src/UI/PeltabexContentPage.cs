@@ -9,7 +9,7 @@ using static System.Diagnostics.Debug;
 
 namespace Peltabex.UI
 {
-	[ContentProperty(nameof(PeltabexContentPage))]
+	[ContentProperty(nameof(Content))]
 	public class PeltabexContentPage : ContentPage, IBackButtonOverride
 	{
 		public static readonly BindableProperty BackButtonStyleProperty = BindableProperty.Create(
@@ -86,9 +86,8 @@ namespace Peltabex.UI
 			if(OverrideBackButtonBehavior)
 			{
 				PerformNavigateBack();
-				// Returning false here while dismissal runs asynchronously lets
-				// BeforeNavigateBackAsync veto or delay leaving the page.
-				return false;
+				// Handled here: dismissal runs asynchronously once BeforeNavigateBackAsync allows it.
+				return true;
 			}
 
 			return base.OnBackButtonPressed();

@@ -11,8 +11,7 @@ namespace Peltabex.UI
 
 		public UserHeader(User user)
 		{
-			// new Uri throws if AvatarUrl is null or not an absolute URI.
-			var imageSource = new UriImageSource { Uri = new Uri(user.AvatarUrl) };
+			ImageSource imageSource = user.AvatarUrl;
 
 			_image = new AvatarImageView {
 				HeightRequest = 60,

@@ -5,6 +5,8 @@ using Peltabex.Data.Stores;
 
 namespace Peltabex.Data.Sources
 {
+	using Task = System.Threading.Tasks.Task;
+
 	public class FeedDataSourceParams
 	{
 		public string ContactID { get; set; }

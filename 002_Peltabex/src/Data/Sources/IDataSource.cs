@@ -18,4 +18,11 @@ namespace Peltabex.Data.Sources
 		bool IsLoading { get; }
 		string Name { get; }
 	}
+
+	/// <summary>
+	/// A data source of T items.
+	/// </summary>
+	public interface IDataSource<T> : IDataSource
+	{
+	}
 }

@@ -2,6 +2,8 @@ using System.Threading.Tasks;
 
 namespace Peltabex.Data.Sources
 {
+	using Task = System.Threading.Tasks.Task;
+
 	/// <summary>
 	/// Data source that can load further items on demand.
 	/// </summary>

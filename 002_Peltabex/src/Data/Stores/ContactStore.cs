@@ -4,6 +4,7 @@ using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Nito.AsyncEx;
 using TinyMessenger;
 
 namespace Peltabex.Data.Stores

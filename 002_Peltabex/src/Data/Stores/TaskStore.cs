@@ -3,6 +3,7 @@ using Peltabex.Lib;
 using Peltabex.Services;
 using System.Linq;
 using System.Threading.Tasks;
+using Nito.AsyncEx;
 using TinyMessenger;
 
 namespace Peltabex.Data.Stores
@@ -192,7 +193,7 @@ namespace Peltabex.Data.Stores
       string action = complete ? "tasks/" + task.ID + "/complete" : "tasks/" + task.ID + "/incomplete";
       // The complete and incomplete endpoints take no body, and the server returns the updated
       // task.
-      task = await Client.PutEntityAsync<Task>(Client.BuildUri(action), null);
+      task = await Client.PutEntityAsync<Task>(Client.BuildUri(action));
 
       // Only tasks that are already cached are updated; new tasks are not inserted into a group.
       _cachedGroupedTasks.SetTask(task);

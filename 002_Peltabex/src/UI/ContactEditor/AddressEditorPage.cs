@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Peltabex.Data;
 using Peltabex.UI.Forms;
 using Peltabex.Services;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using Stateless;
 using Xamarin.Forms;
@@ -64,7 +65,7 @@ namespace Peltabex.UI.Contacts
             if (isFirstAppearance)
             {
                 await ViewModel.ViewDetails();
-                App.Analytics.Track(AnalyticsEvent.ViewContact, new Dictionary<string, string>
+                App.Analytics.Track(AnalyticsEvent.ContactView, new Dictionary<string, string>
                 {
                     { "Type", ViewModel.Model.Type.ToString() }
                 });

@@ -67,7 +67,7 @@ namespace Peltabex.UI.Contacts
             _tagView.IsVisible = true;
 
             // Field Set
-            if (contact.Type == ContactType.Company)
+            if (contact.Type == ContactType.ContactTypePerson)
             {
                 if (contact.FieldSet.HasCompanyField)
                 {

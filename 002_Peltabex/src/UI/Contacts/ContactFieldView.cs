@@ -3,11 +3,6 @@ using Xamarin.Forms;
 
 namespace Peltabex.UI.Contacts
 {
-    /// <summary>
-    /// Receives the tapped field view as sender together with its field.
-    /// </summary>
-    delegate void FieldSelectedCallback(object sender, IField field);
-
     class ContactFieldView : ContentView
     {
         public IField Field { get; set; }

@@ -163,9 +163,7 @@ namespace Peltabex.UI.RecordingFeed
                 _commentAvatar.IsVisible = true;
                 _commentBody.IsVisible = true;
 
-                // new Uri throws if AvatarUrl is null or not an absolute URI, which ends the bind
-                // before base.OnBindingContextChanged runs.
-                _commentAvatar.Source = new UriImageSource { Uri = new Uri(comment.Author.AvatarUrl) };
+                _commentAvatar.Source = comment.Author.AvatarUrl;
                 _commentBody.FormattedText = RecordingMessageBuilder.GenerateCommentMessage(comment);
             }
             else

@@ -71,7 +71,7 @@ namespace Peltabex.UI.Session
 			}
 			else if (response.Status == AuthResponseStatus.SuccessPendingChallenge)
 			{
-				var nextPage = new SmsChallengePage(response.Credentials, response.PendingChallenge);
+				var nextPage = new SmsChallengePage((ITwoFactorCredentials)response.Credentials, response.PendingChallenge);
 				await App.Current.MainPage.Navigation.PushAsync(nextPage);
 			}
 			_isSubmiting = false;

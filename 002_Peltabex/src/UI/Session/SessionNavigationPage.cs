@@ -27,7 +27,7 @@ namespace Peltabex.UI.Session
 			var np = new SessionNavigationPage(new WelcomePage());
 			if (resp.Status == AuthResponseStatus.SuccessPendingChallenge)
 			{
-				var page = new SmsChallengePage(resp.Credentials, resp.PendingChallenge);
+				var page = new SmsChallengePage((ITwoFactorCredentials)resp.Credentials, resp.PendingChallenge);
 				// Pushed without animation and not awaited, as the page is built before it is
 				// shown.
 				np.PushAsync(page, false);

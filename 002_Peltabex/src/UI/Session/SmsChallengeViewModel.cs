@@ -5,6 +5,7 @@ using Peltabex.Api;
 using Acr.UserDialogs;
 using Peltabex.Data;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Stateless;
 using System.Windows.Input;
 using Peltabex.Services;

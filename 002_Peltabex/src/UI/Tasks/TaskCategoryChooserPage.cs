@@ -3,6 +3,7 @@ using Autofac;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Xamarin.Forms;
 
 namespace Peltabex.UI.Tasks

@@ -76,7 +76,7 @@ namespace Peltabex.UI.Tasks
             builder.Due = _dueCell.Value;
             builder.Assignee = _assginedToCell.Value;
             builder.Category = _categoryCell.Value;
-            builder.Visibility = _privateCell.Value ? Visibility.Private : Visibility.Public;
+            builder.Visibility = _privateCell.Value ? Visibility.Private : Visibility.Everyone;
 
             return new Task(builder);
         }

@@ -1,0 +1,125 @@
+// Rules of the shared core: the list envelope, status codes, session responses, Unix dates, retries.
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Peltabex.Api;
+using Peltabex.Data;
+using Peltabex.Lib;
+using TinyMessenger;
+using Xunit;
+using Task = System.Threading.Tasks.Task;
+
+namespace Peltabex.Tests
+{
+    public class CoreRulesTests
+    {
+        private class FakeHandler : HttpMessageHandler
+        {
+            private readonly Func<HttpRequestMessage, HttpResponseMessage> _answer;
+            public int Calls;
+            public FakeHandler(Func<HttpRequestMessage, HttpResponseMessage> answer) { _answer = answer; }
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token)
+            {
+                Interlocked.Increment(ref Calls);
+                return Task.FromResult(_answer(request));
+            }
+        }
+
+        [Fact]
+        public void ListEnvelopeReadsObjectsAndKeepsHasMoreWhenAbsent()
+        {
+            var list = new ContactList(JObject.Parse(
+                @"{""has_more"":true,""objects"":[{""id"":""c1"",""display_name"":""Ann"",""updated"":1700000000},{""id"":""c2"",""type"":""company""}]}"));
+            Assert.True(list.HasMore);
+            Assert.Equal(new[] { "c1", "c2" }, new[] { list[0].ID, list[1].ID });
+            Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc), list[0].Updated);
+
+            list.LoadData(JObject.Parse(@"{""objects"":[]}"));
+            Assert.True(list.HasMore);
+        }
+
+        [Theory]
+        [InlineData(401, ApiExceptionReason.Unauthorized)]
+        [InlineData(404, ApiExceptionReason.NotFound)]
+        [InlineData(412, ApiExceptionReason.UnsupportedAppVersion)]
+        [InlineData(422, ApiExceptionReason.ValidationFailure)]
+        [InlineData(502, ApiExceptionReason.NetworkError)]
+        [InlineData(503, ApiExceptionReason.Maintenance)]
+        [InlineData(302, ApiExceptionReason.UnknownError)]
+        public async Task StatusCodeMapsToReason(int status, ApiExceptionReason reason)
+        {
+            var invoker = new HttpMessageInvoker(new ExceptionHandler(new FakeHandler(_ => new HttpResponseMessage((HttpStatusCode)status))));
+            var ex = await Assert.ThrowsAsync<ApiException>(() => invoker.SendAsync(new HttpRequestMessage(HttpMethod.Get, "http://api.localhost/"), default));
+            Assert.Equal(reason, ex.Reason);
+        }
+
+        [Fact]
+        public async Task RetriesIdempotentRequestsOnNetworkErrorOnly()
+        {
+            var failing = new FakeHandler(_ => throw new HttpRequestException("connection refused"));
+            var invoker = new HttpMessageInvoker(new RetryHandler(new ExceptionHandler(failing)));
+
+            var ex = await Assert.ThrowsAsync<ApiException>(() => invoker.SendAsync(new HttpRequestMessage(HttpMethod.Get, "http://api.localhost/"), default));
+            Assert.Equal(ApiExceptionReason.NetworkError, ex.Reason);
+            Assert.Equal(3, failing.Calls);
+
+            failing.Calls = 0;
+            await Assert.ThrowsAsync<ApiException>(() => invoker.SendAsync(new HttpRequestMessage(HttpMethod.Post, "http://api.localhost/"), default));
+            Assert.Equal(1, failing.Calls);
+
+            var notFound = new FakeHandler(_ => new HttpResponseMessage(HttpStatusCode.NotFound));
+            invoker = new HttpMessageInvoker(new RetryHandler(new ExceptionHandler(notFound)));
+            await Assert.ThrowsAsync<ApiException>(() => invoker.SendAsync(new HttpRequestMessage(HttpMethod.Get, "http://api.localhost/"), default));
+            Assert.Equal(1, notFound.Calls);
+        }
+
+        private const string Accounts = @"""accounts"":{""objects"":[{""id"":""a1"",""subdomain"":""acme""}]}";
+
+        [Fact]
+        public void SessionResponseIsJudgedSuccessPendingOrFailure()
+        {
+            var success = AuthResponse.Build(new SignInCredentials(), new Session(JObject.Parse(@"{""token"":""T1""," + Accounts + "}")));
+            Assert.Equal(AuthResponseStatus.Success, success.Status);
+            Assert.Equal("acme", success.Session.Account.Subdomain);
+
+            var creds = new SignInCredentials { AccountSubdomain = "acme", Email = "a@b.c", Password = "pw" };
+            var pending = AuthResponse.Build(creds, new Session(JObject.Parse(
+                @"{""token"":""T1""," + Accounts + @",""challenge"":{""id"":""CH9"",""phone_number_suffix"":""42""}}")));
+            Assert.Equal(AuthResponseStatus.SuccessPendingChallenge, pending.Status);
+            Assert.Equal("CH9", creds.ChallengeId);
+
+            var noToken = AuthResponse.Build(creds, new Session(JObject.Parse(@"{""token"":"" ""," + Accounts + "}")));
+            Assert.Equal(AuthResponseStatus.Failure, noToken.Status);
+            Assert.Equal(AuthResponseStatus.Failure, AuthResponse.Build(creds).Status);
+        }
+
+        private class Ping : GenericTinyMessage<int> { public Ping(object sender, int n) : base(sender, n) { } }
+
+        [Fact]
+        public void HubDeliversAtOnceUntilTheTokenIsDisposed()
+        {
+            var hub = new TinyMessengerHub();
+            var got = 0;
+            var token = hub.Subscribe<Ping>(m => got += m.Content);
+            hub.Publish(new Ping(this, 2));
+            Assert.Equal(2, got);
+            token.Dispose();
+            hub.Publish(new Ping(this, 5));
+            Assert.Equal(2, got);
+        }
+
+        [Fact]
+        public void DatesAreUnixSecondsInUtcThatFitAnInt()
+        {
+            Assert.Equal(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc), DateTimeHelpers.FromUnixTimestamp(0));
+            Assert.Equal(DateTimeKind.Utc, 1700000000.FromUnixTimestamp().Kind);
+            Assert.Equal(1700000000, 1700000000.FromUnixTimestamp().ToUnixTimestamp());
+            Assert.Equal(1700000000, 1700000000.FromUnixTimestamp().ToLocalTime().ToUnixTimestamp());
+            Assert.Equal(int.MaxValue, DateTime.MaxValue.ToUnixTimestamp());
+            Assert.Equal(int.MinValue, DateTime.MinValue.ToUnixTimestamp());
+        }
+    }
+}
