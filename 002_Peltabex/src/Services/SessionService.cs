@@ -162,16 +162,17 @@ namespace Peltabex.Services
         {
             Logger.Trace();
 
-            // Account and user are captured before ClearSession nulls them, so the destroyed
-            // message still carries them.
+            // Account, user and token are captured before ClearSession nulls them, so the destroyed
+            // message still carries them and the revoke names the session being ended.
             var a = CurrentAccount;
             var u = CurrentUser;
+            var t = Token;
 
             ClearSession();
             MessageHub.Publish(new SessionDestroyedMessage(this, a, u));
             // The revoke call runs in the background and does not hold up sign-out. Its errors are
             // only logged.
-            Task.Run(TryRevokeServerSession);
+            Task.Run(() => TryRevokeServerSession(t));
         }
 
         private void OnExitAuthenticating()
@@ -341,13 +342,13 @@ namespace Peltabex.Services
             PendingCredentials = null;
         }
 
-        private async Task TryRevokeServerSession()
+        private async Task TryRevokeServerSession(string token)
         {
             Logger.Trace();
 
             try
             {
-                var creds = new AuthTokenCredentials { AuthToken = Token };
+                var creds = new AuthTokenCredentials { AuthToken = token };
                 var uri = _globalClient.BuildUri("sessions/revoke");
                 await _globalClient.PostAsync(uri, JsonConvert.SerializeObject(creds));
                 Logger.Information("Revoke successful");
