@@ -32,7 +32,8 @@
 // Console lines (one each): "HTTP {method} {host} {path?query} {status}" per request;
 // "SMS code {4 digits} to {sms_phone} for {email} (challenge {id})"; "GUEST PASS for {email} ({subdomain}): peltabex://gp/{PASS}";
 // "MAIL to {email}: accounts {sub} ({name}), ..."; "FEEDBACK {json of Name, Email, AccountUrl, Platform, Version, Body,
-// Category, Attachment (file name), AttachmentBytes}"; "WARNING ..." when the relay certificate is missing.
+// Category, Attachment (file name), AttachmentBytes}"; "WARNING ..." when the relay certificate is missing; "ERROR ..." with
+// a 500; once started: "ApiServer listening on http://*.localhost ...".
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -267,6 +268,8 @@ public static class ApiServerHost
             if (x["fields"] is JsonArray fields)
                 for (int i = 0; i < fields.Count; i++)
                 {
+                    if (fields[i] is JsonObject li && Str(li["type"]) == "linkedin" && Str(li["username"]) is string username)
+                        fields[i] = new JsonObject { ["type"] = "linkedin", ["value"] = "https://www.linkedin.com/in/" + Uri.EscapeDataString(username) };
                     if (fields[i] is not JsonObject f || Str(f["type"]) != "company") continue;
                     if (f["is_new"]?.GetValue<bool>() == true)
                     {

@@ -136,7 +136,7 @@ namespace Peltabex.Services
             // is in flight.
             _stateMachine.Configure(State.Reconnecting)
                 .SubstateOf(State.Disconnected)
-                .OnActivate(OnConnecting)
+                .OnEntry(OnConnecting)
                 .Permit(Trigger.ConnectFailed, State.Disconnected)
                 .Permit(Trigger.ConnectSucceeded, State.Connected)
                 .Ignore(Trigger.Connect)

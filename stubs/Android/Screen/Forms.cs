@@ -86,7 +86,7 @@ namespace Xamarin.Forms
 
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri);
-            public IIsolatedStorageFile GetUserStoreForApplication() => null;
+            public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
             public void OpenUriAction(Uri uri) => Screen.Print("Browser opens " + uri);
 
             public void StartTimer(TimeSpan interval, Func<bool> callback)
@@ -97,6 +97,22 @@ namespace Xamarin.Forms
 
             public void QuitApplication() => (Context as Android.App.Activity)?.Finish();
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+        }
+
+        // The app's isolated storage (Xamarin.Forms' image cache): a folder in the app's private folder.
+        sealed class AppStore : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(Host.DataDirectory, "isolated", path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+                return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+            }
         }
 
         sealed class SystemResources : ISystemResourcesProvider

@@ -76,7 +76,16 @@ namespace AndroidStandIn
         static void Guard(Action work)
         {
             try { work(); }
-            catch (Exception e) { Console.Error.WriteLine("Unhandled exception on the main loop: " + e); }
+            catch (Exception e) { Report(e); }
+        }
+
+        static readonly System.Collections.Generic.HashSet<string> reported = new System.Collections.Generic.HashSet<string>();
+
+        // An exception the app did not handle (a phone would show the crash): told once on stderr.
+        public static void Report(Exception e)
+        {
+            lock (reported)
+                if (reported.Add(e.GetType() + e.Message + e.StackTrace?.Split('\n')[0])) Console.Error.WriteLine("Unhandled exception on the main loop: " + e);
         }
     }
 }

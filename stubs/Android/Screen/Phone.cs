@@ -26,11 +26,15 @@ namespace AndroidStandIn
         static long renderedAt = -1;
         static readonly SemaphoreSlim printed = new SemaphoreSlim(0);
 
+        // The screen as last printed (without the --- lines).
+        public static string LastScreen => lastScreen;
+
         // Creates the activity (intent MAIN) on a new main loop, runs it to resumed and waits for the first screen.
         public static void Launch(Type activityType)
         {
             (App, appeared, lastScreen, targets, lists, quitting, renderedAt) = (null, new List<Page>(), null, new List<Target>(), new List<ListView>(), false, -1);
             lock (Screen.Dialogs) Screen.Dialogs.Clear();
+            while (printed.Wait(0)) { }
             Loop = new MainLoop { Idle = OnIdle };
             Loop.Invoke(() =>
             {
@@ -57,7 +61,7 @@ namespace AndroidStandIn
             {
                 force = true;
                 try { Execute(verb.ToLowerInvariant(), rest); }
-                catch (Exception e) { Console.Error.WriteLine("Unhandled exception on the main loop: " + e); }
+                catch (Exception e) { MainLoop.Report(e); }
             });
             if (quitting || activity.IsFinishing)
             {
@@ -81,6 +85,7 @@ namespace AndroidStandIn
 
         static void Quit()
         {
+            quitting = true;
             periodic?.Dispose();
             Loop.Invoke(() =>
             {
@@ -107,7 +112,8 @@ namespace AndroidStandIn
             switch (verb)
             {
                 case "tap":
-                    var target = Find(rest);
+                    var target = rest.Length > 0 ? Find(rest) : null;
+                    if (rest.Length == 0) Error("usage: tap N|TEXT");
                     if (target?.Tap != null) target.Tap();
                     else if (target != null) Error("#" + rest + " cannot be tapped");
                     break;
@@ -115,10 +121,11 @@ namespace AndroidStandIn
                 case "done":
                     var parts = rest.Split(new[] { ' ' }, 2);
                     var input = int.TryParse(parts[0], out _) ? Find(parts[0]) : null;
-                    if (input == null) { if (!int.TryParse(parts[0], out _)) Error("usage: " + verb + " N" + (verb == "type" ? " TEXT" : "")); }
+                    if (input == null && !int.TryParse(parts[0], out _)) Error("usage: " + verb + " N" + (verb == "type" ? " TEXT" : ""));
+                    else if (input == null) break;
                     else if (verb == "type" && input.Type != null) input.Type(parts.Length > 1 ? parts[1].Replace("\\n", "\n") : "");
                     else if (verb == "done" && input.Done != null) input.Done();
-                    else Error("#" + parts[0] + " takes no text");
+                    else Error("#" + parts[0] + " is not a text field");
                     break;
                 case "scroll":
                     if (!Printer.Scroll(lists)) Error("nothing to scroll");
@@ -190,11 +197,12 @@ namespace AndroidStandIn
             renderedAt = Loop.Ticks;
             var chain = Printer.Chain(Printer.Top(App));
             foreach (var page in Enumerable.Reverse(appeared).Where(p => !chain.Contains(p)).ToList())
-                ((IPageController)page).SendDisappearing();
+                try { ((IPageController)page).SendDisappearing(); }
+                catch (Exception e) { MainLoop.Report(e); }
             appeared = chain;
             foreach (var page in chain)
                 try { page.IsPlatformEnabled = true; ((IPageController)page).SendAppearing(); }
-                catch (Exception e) { Console.Error.WriteLine("Unhandled exception on the main loop: " + e); }
+                catch (Exception e) { MainLoop.Report(e); }
 
             var printer = new Printer();
             printer.Print(App, activity.ContentViews.ToList());

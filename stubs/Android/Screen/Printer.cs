@@ -1,23 +1,25 @@
 // Stand-in for the phone's display: prints what the shown pages hold as text, one element a line.
-// Format (the lines of one screen, between "--- screen ---" and "--- end ---"):
+// A screen is printed after each command and whenever what it shows changes, between "--- screen ---" and
+// "--- end ---":
 //   Title: TEXT                   navigation bar title
 //   #n Tab: LABEL [*]             tab (title, else icon name); * = the current tab
 //   #n Toolbar: LABEL             toolbar item (text, else icon name)
 //   TEXT                          label, or what a head renderer's native view holds (one line per text line)
-//   #n [TEXT]                     button ("[TEXT] (disabled)" without a number when disabled)
-//   #n PLACEHOLDER: TEXT          entry, editor or search bar ("Entry"/"Editor"/"Search" without placeholder;
-//                                 "____" when empty, "*" per char for a password, newlines as "\n")
-//   #n Switch: on|off             switch; a switch cell is "#n TEXT: on|off"
-//   #n > TEXT | DETAIL            list row or table cell (a view cell: the texts of its labels)
+//   #n [TEXT]                     button; "[TEXT] (disabled)" without a number when disabled
+//   #n NAME: TEXT                 entry, editor or search bar; NAME is its placeholder (else Entry/Editor/Search),
+//                                 TEXT "____" when empty, "*" per char for a password, newlines as "\n"
+//   #n Switch: on|off             switch; a switch cell is "#n TEXT: on|off", an entry cell "#n LABEL: TEXT"
+//   #n > TEXT | DETAIL            list row or table cell (a view cell: the texts of its labels, joined by " | ")
 //   #n TEXT                       a view with a tap gesture (its texts)
-//   #n Link: TEXT                 link of a native view (a TextView's link span)
+//   #n Link: TEXT                 link of a native view (a TextView's link span, the floating New button)
 //   -- TEXT --                    list group header or table section title
 //   (rows A-B of N, scroll for more)   a list shows 10 rows at a time
 //   (loading) / (refreshing)      running activity indicator / list being refreshed
-//   *** Alert: TITLE *** / *** Action sheet: TITLE *** / *** Loading: TITLE *** / *** Date dialog: D ***
-//                                 open dialogs, each followed by its text and its buttons "#n [TEXT]"
-// Actions inside a row or tappable view are indented by two spaces. While a dialog is open only its buttons
-// are numbered. Invisible elements are left out.
+//   *** Alert: TITLE *** / *** Action sheet: TITLE *** / *** Loading: TITLE *** / *** Date dialog: yyyy-MM-dd ***
+//   / *** Time dialog: HH:mm ***  open dialogs, each followed by its text and its buttons "#n [TEXT]"
+// Actions inside a row or tappable view are indented by two spaces. While a dialog is open only its buttons are
+// numbered. Invisible elements are left out; icon-font glyphs print as \uXXXX. Outside screens: "Error: ...",
+// "Toast: ...", "Browser opens URL", "Phone opens ...", "(the app has closed)".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -123,7 +125,8 @@ namespace AndroidStandIn
             }
         }
 
-        void Add(string line) => Lines.Add(indent + line);
+        // Icon-font glyphs (Unicode private use area, e.g. FontAwesome's) print as \uXXXX.
+        void Add(string line) => Lines.Add(indent + string.Concat(line.Select(c => c >= '\uE000' && c <= '\uF8FF' ? "\\u" + ((int)c).ToString("X4") : c.ToString())));
 
         void Text(string text)
         {
@@ -187,13 +190,13 @@ namespace AndroidStandIn
                     else Add("[" + b.Text + "] (disabled)");
                     break;
                 case Entry en:
-                    Input(en, en.Placeholder ?? "Entry", en.Text, en.IsPassword, () => ((IEntryController)en).SendCompleted());
+                    Input(en, NonEmpty(en.Placeholder, "Entry"), en.Text, en.IsPassword, () => ((IEntryController)en).SendCompleted());
                     break;
                 case Editor ed:
-                    Input(ed, ed.Placeholder ?? "Editor", ed.Text, false, () => ((IEditorController)ed).SendCompleted());
+                    Input(ed, NonEmpty(ed.Placeholder, Natives(ed).OfType<Android.Widget.TextView>().FirstOrDefault()?.Hint, "Editor"), ed.Text, false, () => ((IEditorController)ed).SendCompleted());
                     break;
                 case SearchBar sb:
-                    Input(sb, sb.Placeholder ?? "Search", sb.Text, false, () => ((ISearchBarController)sb).OnSearchButtonPressed());
+                    Input(sb, NonEmpty(sb.Placeholder, "Search"), sb.Text, false, () => ((ISearchBarController)sb).OnSearchButtonPressed());
                     break;
                 case Switch sw:
                     Act("Switch: " + (sw.IsToggled ? "on" : "off"), "Switch", () => sw.IsToggled = !sw.IsToggled);
@@ -219,8 +222,8 @@ namespace AndroidStandIn
         void Input(InputView view, string name, string text, bool password, Action done)
         {
             var shown = string.IsNullOrEmpty(text) ? "____" : password ? new string('*', text.Length) : text.Replace("\r", "").Replace("\n", "\\n");
+            if (!view.IsEnabled) { Add(name + ": " + shown + " (disabled)"); return; }
             var target = Act(name + ": " + shown, name, null);
-            if (!view.IsEnabled) return;
             target.Type = t => view.Text = t;
             target.Done = done;
         }
@@ -283,7 +286,7 @@ namespace AndroidStandIn
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("Renderer " + type.Name + " failed: " + ex);
+                MainLoop.Report(ex);
                 return null;
             }
         }
@@ -303,12 +306,12 @@ namespace AndroidStandIn
                     break;
                 case TextCell tc:
                     var text = string.Join(" | ", new[] { tc.Text, tc.Detail }.Where(t => !string.IsNullOrEmpty(t)));
-                    target = Act("> " + text, text, tap);
+                    target = Act(("> " + text).Trim(), text, tap);
                     break;
                 case ViewCell vc:
                     if (vc.View == null || !vc.View.IsVisible) return;
                     var texts = string.Join(" | ", Collect(vc.View));
-                    target = Act("> " + texts, texts, tap);
+                    target = Act(("> " + texts).Trim(), texts, tap);
                     Inside(() => Visit(vc.View));
                     break;
             }
@@ -321,16 +324,10 @@ namespace AndroidStandIn
             Visit(controller.HeaderElement);
             if (lv.IsRefreshing) Add("(refreshing)");
             Lists.Add(lv);
-            var state = lists.GetOrCreateValue(lv);
+            var state = lists.GetValue(lv, Hook);
             if (!ReferenceEquals(state.Source, lv.ItemsSource))
                 (state.Source, state.Offset, state.Cells) = (lv.ItemsSource, 0, new Dictionary<object, Cell>());
-            var items = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
-            var rows = new List<(int group, int index, ITemplatedItemsList<Cell> list)>();
-            for (int g = 0; g < (lv.IsGroupingEnabled ? items.Count : 1); g++)
-            {
-                var list = lv.IsGroupingEnabled ? items.GetGroup(g) : items;
-                for (int i = 0; i < list.Count; i++) rows.Add((g, i, list));
-            }
+            var rows = Rows(lv);
             if (state.Offset >= rows.Count) state.Offset = Math.Max(0, (rows.Count - 1) / 10 * 10);
             var shown = new HashSet<object>();
             var lastGroup = -1;
@@ -345,8 +342,9 @@ namespace AndroidStandIn
                 }
                 var item = list.ListProxy[i];
                 var key = item ?? i;
-                if (!state.Cells.TryGetValue(key, out var cell) || !ReferenceEquals(cell.BindingContext, item))
-                    state.Cells[key] = cell = list[i];
+                if (!state.Cells.TryGetValue(key, out var cell))
+                    try { state.Cells[key] = cell = list[i]; }
+                    catch (Exception e) { MainLoop.Report(e); Add("> (row failed: " + e.GetType().Name + ")"); continue; }
                 var (group, index) = (g, i);
                 Row(cell, () =>
                 {
@@ -362,17 +360,40 @@ namespace AndroidStandIn
             Visit(controller.FooterElement);
         }
 
+        static List<(int group, int index, ITemplatedItemsList<Cell> list)> Rows(ListView lv)
+        {
+            var items = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
+            var rows = new List<(int, int, ITemplatedItemsList<Cell>)>();
+            for (int g = 0; g < (lv.IsGroupingEnabled ? items.Count : 1); g++)
+            {
+                var list = lv.IsGroupingEnabled ? items.GetGroup(g) : items;
+                for (int i = 0; i < list.Count; i++) rows.Add((g, i, list));
+            }
+            return rows;
+        }
+
+        // A list seen for the first time: ListView.ScrollTo (sent once the platform is enabled) shows the item's rows.
+        static ListState Hook(ListView lv)
+        {
+            var state = new ListState();
+            lv.ScrollToRequested += (sender, e) =>
+            {
+                var index = Rows(lv).FindIndex(r => Equals(r.list.ListProxy[r.index], ((ITemplatedItemsListScrollToRequestedEventArgs)e).Item));
+                if (index >= 0) state.Offset = index / 10 * 10;
+                Screen.Invalidate();
+            };
+            lv.IsPlatformEnabled = true;
+            return state;
+        }
+
         // The `scroll` command: the next 10 rows of each list on the screen that has more.
         public static bool Scroll(IEnumerable<ListView> shown)
         {
             var moved = false;
             foreach (var lv in shown)
             {
-                var state = lists.GetOrCreateValue(lv);
-                var count = lv.IsGroupingEnabled
-                    ? Enumerable.Range(0, ((ITemplatedItemsView<Cell>)lv).TemplatedItems.Count).Sum(g => ((ITemplatedItemsView<Cell>)lv).TemplatedItems.GetGroup(g).Count)
-                    : ((ITemplatedItemsView<Cell>)lv).TemplatedItems.Count;
-                if (state.Offset + 10 < count) { state.Offset += 10; moved = true; }
+                var state = lists.GetValue(lv, Hook);
+                if (state.Offset + 10 < Rows(lv).Count) { state.Offset += 10; moved = true; }
             }
             return moved;
         }

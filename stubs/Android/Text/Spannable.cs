@@ -111,7 +111,10 @@ namespace Android.Text
                 var closing = m.Groups[1].Value == "/";
                 if (m.Groups[4].Success)
                 {
-                    if (hidden == 0) result.Append(Regex.Replace(WebUtility.HtmlDecode(m.Value), @"\s+", " "));
+                    var text = Regex.Replace(m.Value, @"[ \t\r\n\f]+", " ");
+                    if (text.StartsWith(" ") && (result.Length() == 0 || result.ToString().EndsWith(" ") || result.ToString().EndsWith("\n")))
+                        text = text.Substring(1);
+                    if (hidden == 0) result.Append(WebUtility.HtmlDecode(text));
                 }
                 else if (tag == "head" || tag == "style" || tag == "script" || tag == "title")
                     hidden += closing ? -1 : 1;
