@@ -1,0 +1,92 @@
+// The app's server (stubs/ApiServer) run in-process once for the "app" collection, seeded with every Seeds/*.json
+// merged (their "users" and "accounts" arrays joined; other keys from the first file that has them). Its console
+// lines are kept: tests read SMS codes, guest pass links and requests from them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Peltabex.ApiServer;
+using Xunit;
+
+namespace Peltabex.Tests
+{
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<ServerFixture> { }
+
+    public sealed class ServerFixture : IAsyncLifetime
+    {
+        readonly List<string> lines = new List<string>();
+        IAsyncDisposable server;
+        public readonly string SeedPath = Path.Combine(Path.GetTempPath(), "peltabex-seed-" + Guid.NewGuid().ToString("N") + ".json");
+
+        public ServerFixture()
+        {
+            var seed = new JsonObject { ["users"] = new JsonArray(), ["accounts"] = new JsonArray() };
+            var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Seeds"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                foreach (var (key, value) in JsonNode.Parse(File.ReadAllText(file), null, options).AsObject().ToList())
+                    if (seed[key] is JsonArray all && key is "users" or "accounts")
+                        foreach (var item in value.AsArray().ToList()) all.Add(item.DeepClone());
+                    else if (!seed.ContainsKey(key)) seed[key] = value.DeepClone();
+            File.WriteAllText(SeedPath, seed.ToJsonString());
+        }
+
+        /// <summary>The server's console lines so far.</summary>
+        public string[] Lines { get { lock (lines) return lines.ToArray(); } }
+
+        /// <summary>Starts the server (unless running) with fresh data from the seed (waits up to 2 min while port 80 is taken).</summary>
+        public async Task StartAsync()
+        {
+            for (var tries = 0; server == null; tries++)
+                try { server = await ApiServerHost.StartAsync(SeedPath, new Console(this)); }
+                catch (Exception e) when (tries < 120 && e.ToString().Contains("in use")) { await Task.Delay(1000); }
+        }
+
+        public async Task StopAsync()
+        {
+            if (server != null) await server.DisposeAsync();
+            server = null;
+        }
+
+        /// <summary>The latest console line from line number <paramref name="since"/> on that matches, waiting for it.</summary>
+        public Match WaitForConsole(Regex pattern, TimeSpan? timeout = null, int since = 0)
+        {
+            var end = DateTime.UtcNow + (timeout ?? TimeSpan.FromSeconds(20));
+            lock (lines)
+                while (true)
+                {
+                    var match = lines.Skip(since).Select(l => pattern.Match(l)).LastOrDefault(m => m.Success);
+                    if (match != null) return match;
+                    var left = end - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero) throw new TimeoutException($"No server line matches {pattern}; last lines:\n{Tail(30)}");
+                    Monitor.Wait(lines, left);
+                }
+        }
+
+        public string Tail(int count) { lock (lines) return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - count))); }
+
+        Task IAsyncLifetime.InitializeAsync() => StartAsync();
+        async Task IAsyncLifetime.DisposeAsync() { await StopAsync(); File.Delete(SeedPath); }
+
+        // The console the server writes to: each line goes to Lines.
+        sealed class Console(ServerFixture fixture) : TextWriter
+        {
+            readonly StringBuilder partial = new StringBuilder();
+            public override Encoding Encoding => Encoding.UTF8;
+            public override void Write(char value)
+            {
+                lock (fixture.lines)
+                {
+                    if (value == '\n') { fixture.lines.Add(partial.ToString().TrimEnd('\r')); partial.Clear(); Monitor.PulseAll(fixture.lines); }
+                    else partial.Append(value);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+// The start job through the phone: loading page, then welcome; offline page and Retry; sign-out revokes the session.
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Peltabex.Tests
+{
+    [Collection("app")]
+    public class StartTests(ServerFixture server)
+    {
+        [Fact]
+        public void StartsOnLoadingPageThenWelcome()
+        {
+            using var phone = new Phone(server);
+            var welcome = phone.WaitFor("[Learn more]");
+            Assert.Contains("#1 [Sign In]", welcome);
+            // A screen before the welcome page, if any printed, is the loading page (its spinner only).
+            var first = Regex.Matches(phone.Output, @"--- screen ---\n(.*?)--- end ---", RegexOptions.Singleline)[0].Groups[1].Value;
+            Assert.True(first == welcome || first.Contains("(loading)"), first);
+        }
+
+        [Fact]
+        public async Task OfflinePageThenRetryLeadsToWelcome()
+        {
+            await server.StopAsync();
+            try
+            {
+                using var phone = new Phone(server);
+                phone.WaitFor("(loading)");
+                var offline = phone.WaitFor("Network Error", TimeSpan.FromSeconds(60));
+                Assert.Contains("Retry", offline);
+                await server.StartAsync();
+                phone.Tap("Retry");
+                phone.WaitFor("[Learn more]", TimeSpan.FromSeconds(40));
+            }
+            finally { await server.StartAsync(); }
+        }
+
+        [Fact]
+        public void SignOutRevokesTheSession()
+        {
+            using var phone = new Phone(server);
+            phone.SignIn("start", "sam@start.example", "secret");
+            var since = server.Lines.Length;
+            phone.Tap("Tab: tab_more");
+            phone.Tap("[Sign Out]");
+            phone.WaitFor("Action sheet");
+            phone.Tap("[Sign Out]");
+            phone.WaitFor("[Learn more]");
+            server.WaitForConsole(new Regex(@"^HTTP POST api\.localhost /mobile_api/sessions/revoke 200$"), since: since);
+        }
+    }
+}
