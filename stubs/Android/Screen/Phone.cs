@@ -145,7 +145,13 @@ namespace AndroidStandIn
                     break;
                 case "open":
                     if (!Uri.TryCreate(rest, UriKind.Absolute, out _)) Error("usage: open URI");
-                    else activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest)));
+                    else
+                    {
+                        // As on Android, a link opened from another app pauses the activity around onNewIntent.
+                        activity.PerformPause();
+                        activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest)));
+                        activity.PerformResume();
+                    }
                     break;
                 case "pick":
                     var formats = new[] { "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "HH:mm" };
