@@ -75,8 +75,8 @@ namespace Peltabex.UI
 
 			description.Spans.Add (new Span { Text = contact.DisplayName, FontSize = 17 });
 
-			// Summary must be non-null. An empty one gives a name-only, single-line description.
-			if (contact.Summary.Length > 0) {
+			// A contact without a summary gives a name-only, single-line description.
+			if (contact.HasSummary) {
 				description.Spans.Add (new Span {
 					Text = "\n" + contact.Summary,
 					ForegroundColor = Colors.TextSecondaryOnLight,

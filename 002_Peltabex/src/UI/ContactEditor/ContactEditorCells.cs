@@ -418,10 +418,11 @@ namespace Peltabex.UI.ContactEditor
             // a prototype whose constraint is a list, or this line fails.
             Options = Constraint.Values;
 
-            // The stored value is used as both members of the list value; an absent field starts
-            // on the Empty value, which is also the "none" choice.
+            // The stored value is shown with its label from the list (a value the list lacks is used
+            // as both members); an absent field starts on the Empty value, which is also the "none" choice.
             if (field != null)
-                Value = new ListConstraintValue(field.Value, field.Value);
+                Value = Constraint.Values.Exists(v => v.Value == field.Value)
+                    ? Constraint.Values.Find(v => v.Value == field.Value) : new ListConstraintValue(field.Value, field.Value);
             else
                 Value = ListConstraintValue.Empty;
         }
