@@ -403,7 +403,7 @@ public static class ApiServerHost
         });
 
         u.MapGet("/recordings/{id}", (HttpContext c, string id) =>
-            Find(G(c).Account.Recordings, id) is JsonObject r ? Json(store.RecordingJson(G(c).Account, r, true)) : Error(404, "recording not found"));
+            Find(G(c).Account.Recordings, id) is JsonObject r ? Json(store.RecordingJson(G(c).Account, r, true, Query(c, "html") == "1")) : Error(404, "recording not found"));
 
         u.MapPost("/recordings", async (HttpContext c) =>
         {
@@ -416,7 +416,7 @@ public static class ApiServerHost
             var now = Now;
             var r = new JsonObject
             {
-                ["id"] = store.NewId("r"), ["object"] = "note", ["body"] = body, ["author"] = new JsonObject { ["id"] = Str(user["id"]) },
+                ["id"] = store.NewId("r"), ["object"] = "note", ["body"] = "<p>" + System.Net.WebUtility.HtmlEncode(body).Replace("\n", "<br>") + "</p>", ["author"] = new JsonObject { ["id"] = Str(user["id"]) },
                 ["timestamp"] = now, ["created"] = now, ["modified"] = now, ["contact"] = new JsonObject { ["id"] = contact },
                 ["comments"] = new JsonArray(),
             };

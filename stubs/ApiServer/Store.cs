@@ -236,7 +236,8 @@ public sealed class Store
         ["id"] = Str(m["id"]), ["object"] = "comment", ["body"] = Str(m["body"]), ["author"] = UserRef(m["author"]), ["timestamp"] = Num(m["timestamp"]),
     };
 
-    public JsonObject RecordingJson(Account a, JsonObject r, bool expanded = false)
+    /// <summary>A recording; its body as stored (HTML) only when asked with html=1, otherwise as plain text.</summary>
+    public JsonObject RecordingJson(Account a, JsonObject r, bool expanded = false, bool html = false)
     {
         var o = new JsonObject();
         foreach (var (k, v) in r)
@@ -247,6 +248,7 @@ public sealed class Store
                 case "contact": o[k] = ContactRef(a, v); break;
                 case "sender": case "recipient": o[k] = Actor(a, v); break;
                 case "comments": break;
+                case "body": if (v != null) o[k] = html ? Str(v) : PlainText(Str(v)); break;
                 default: if (v != null) o[k] = v.DeepClone(); break;
             }
         }
@@ -256,6 +258,9 @@ public sealed class Store
         if (expanded) o["expanded"] = true;
         return o;
     }
+
+    static string PlainText(string html) =>
+        System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, @"<br\s*/?>|</p>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", "")).Trim();
 
     JsonObject Actor(Account a, JsonNode r)
     {

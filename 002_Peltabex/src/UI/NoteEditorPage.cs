@@ -46,6 +46,7 @@ namespace Peltabex.UI
 				Text = note.Body
 			};
 			_input.Effects.Add(new EditorWithoutUnderlineEffect());
+			_input.TextChanged += (sender, e) => RebuildNote();
 
 			Content = new StackLayout()
 			{

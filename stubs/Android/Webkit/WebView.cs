@@ -1,7 +1,8 @@
 // Stand-in for android.webkit.WebView and WebViewClient: keeps what it loads (HTML or URL), reports each load
-// as started and finished to its client on the main loop, and shows the screen the loaded page as text.
+// as started and finished to its client on the main loop, and shows the screen the loaded page as text and its links.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -58,7 +59,22 @@ namespace Android.Webkit
         public virtual string ScreenText =>
             page.Length > 0 ? Android.Text.Html.FromHtml(page).ToString().Trim() : Url ?? "";
 
-        public virtual IReadOnlyList<KeyValuePair<string, Action>> ScreenLinks => Array.Empty<KeyValuePair<string, Action>>();
+        // Each link of the page; a tap asks the client first, as a phone's WebView does, and loads the URL unless it took it.
+        public virtual IReadOnlyList<KeyValuePair<string, Action>> ScreenLinks
+        {
+            get
+            {
+                var text = Android.Text.Html.FromHtml(page);
+                var s = text.ToString();
+                return text.GetSpans(0, s.Length, Java.Lang.Class.FromType(typeof(Android.Text.Style.URLSpan))).Cast<Android.Text.Style.URLSpan>()
+                    .Select(l => new KeyValuePair<string, Action>(s.Substring(text.GetSpanStart(l), text.GetSpanEnd(l) - text.GetSpanStart(l)), () =>
+                    {
+                        if (client == null || !client.ShouldOverrideUrlLoading(this, new Request(Android.Net.Uri.Parse(l.URL)))) LoadUrl(l.URL);
+                    })).ToList();
+            }
+        }
+
+        sealed class Request : IWebResourceRequest { public Request(Android.Net.Uri url) { Url = url; } public Android.Net.Uri Url { get; } }
     }
 
     public class WebViewClient : Java.Lang.Object
