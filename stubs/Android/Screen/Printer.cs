@@ -12,7 +12,7 @@
 //   #n > TEXT | DETAIL            list row or table cell (a view cell: the texts of its labels, joined by " | ")
 //   #n TEXT                       a view with a tap gesture (its texts)
 //   #n Link: TEXT                 link of a native view (a TextView's link span, the floating New button)
-//   -- TEXT --                    list group header or table section title
+//   -- TEXT --                    list group header or table section title ("#n -- TEXT --" with a tap gesture)
 //   (rows A-B of N, scroll for more)   a list shows 10 rows at a time
 //   (loading) / (refreshing)      running activity indicator / list being refreshed
 //   *** Alert: TITLE *** / *** Action sheet: TITLE *** / *** Loading: TITLE *** / *** Date dialog: yyyy-MM-dd ***
@@ -338,13 +338,17 @@ namespace AndroidStandIn
                     lastGroup = g;
                     var header = list.HeaderContent;
                     var title = header is TextCell htc ? htc.Text : header is ViewCell hvc ? string.Join(" | ", Collect(hvc.View)) : null;
-                    if (!string.IsNullOrEmpty(title)) Add("-- " + title + " --");
+                    var headerTap = (header as ViewCell)?.View?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if (!string.IsNullOrEmpty(title) && headerTap != null) Act("-- " + title + " --", title, () => headerTap.SendTapped(((ViewCell)header).View));
+                    else if (!string.IsNullOrEmpty(title)) Add("-- " + title + " --");
                 }
                 var item = list.ListProxy[i];
                 var key = item ?? i;
                 if (!state.Cells.TryGetValue(key, out var cell))
                     try { state.Cells[key] = cell = list[i]; }
                     catch (Exception e) { MainLoop.Report(e); Add("> (row failed: " + e.GetType().Name + ")"); continue; }
+                // As the platform's adapter does when it shows a row: the cell is bound to the row's item.
+                if (item != null && !ReferenceEquals(cell.BindingContext, item)) cell.BindingContext = item;
                 var (group, index) = (g, i);
                 Row(cell, () =>
                 {

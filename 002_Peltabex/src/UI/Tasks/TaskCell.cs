@@ -44,9 +44,9 @@ namespace Peltabex.UI.Tasks
 					BindingContext = task; 
 				}
 				catch (Exception ex) {
-					// Rebinding to the same task reloads it, resetting the checkbox to the stored
-					// Completed value after a failed save.
-					BindingContext = Task;
+					// Reloads the unchanged task, resetting the checkbox to the stored Completed
+					// value after a failed save.
+					LoadTask(Task);
 					await App.DisplayExceptionAlert(ex, "Error saving task");
 				}
 			};

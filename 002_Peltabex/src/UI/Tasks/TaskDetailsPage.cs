@@ -176,7 +176,7 @@ namespace Peltabex.UI.Tasks
 				try {
 					// e.Value is the new checked state, so the same call handles both completing
 					// and reopening.
-					await App.Data.Tasks.MarkTaskComplete (Task, e.Value);
+					Task = await App.Data.Tasks.MarkTaskComplete (Task, e.Value);
 				} catch(Exception ex) {
 					Logger.TraceException (ex);
 					await this.DisplayExceptionAlert (ex, "Error saving task");
