@@ -76,7 +76,7 @@ namespace Peltabex.Tests
             phone.Type("Write a comment", "Great call");
             phone.Tap("[Save]");
             phone.WaitFor(new Regex(@"> Ann Feed \| [^|]+ \| Great call\n[\s\S]*\[Add Comment\]"));
-            server.WaitForConsole(new Regex(@"POST feed\.localhost /mobile_api/recordings/feed-r2/comments 200"));
+            server.WaitForRequest("POST feed.localhost /mobile_api/recordings/feed-r2/comments");
 
             // The server now holds the next request, then answers 500.
             await server.StopAsync();
@@ -121,7 +121,7 @@ namespace Peltabex.Tests
             phone.WaitFor("Title: Bob Buyer");
             phone.Tap("Link: New");
             phone.Tap("[New Note]");
-            phone.WaitFor("Regarding Bob Buyer");
+            phone.WaitFor(new Regex(@"^Title: New Note\n[\s\S]*Regarding Bob Buyer"));
             phone.Tap("Toolbar: Save");
             phone.WaitFor("*** Alert: Data invalid ***");
             phone.Tap("Ok");
@@ -131,7 +131,7 @@ namespace Peltabex.Tests
             phone.Tap("No");
             phone.Tap("Toolbar: Save");
             phone.WaitFor(new Regex(@"Title: Bob Buyer[\s\S]*> Ann Feed left a note about Bob Buyer [^|]+ \| Met Bob at the fair"));
-            server.WaitForConsole(new Regex(@"POST feed\.localhost /mobile_api/recordings 200"));
+            server.WaitForRequest("POST feed.localhost /mobile_api/recordings");
             phone.Send("back");
             phone.WaitFor("Title: Recent Activity");
             phone.Send("refresh");

@@ -18,9 +18,6 @@ namespace Peltabex.Tests
         /// <summary>A screen with this title that shows this text.</summary>
         static Regex On(string title, string text) => new Regex($@"^Title: {Regex.Escape(title)}\n[\s\S]*{Regex.Escape(text)}");
 
-        void Requested(string request, int since) =>
-            server.WaitForConsole(new Regex($@"^HTTP {request.Replace("?", @"\?")} 200$"), since: since);
-
         /// <summary>Types into the entry of the editor row <paramref name="row"/>.</summary>
         static void Fill(Phone phone, string row, string text) => phone.Send($"type {phone.Number("> " + row) + 1} {text}");
 
@@ -71,7 +68,7 @@ namespace Peltabex.Tests
             phone.Type("Search for a person", "glo");
             phone.Type("Search for a person", "bo");
             Assert.DoesNotContain("Ann Lee", phone.WaitFor(On("Search", "> Bo Li")));
-            Requested("GET cont.localhost /mobile_api/contacts?q=bo", since);
+            server.WaitForRequest("GET cont.localhost /mobile_api/contacts?q=bo", since);
             phone.Type("Search for a person", "");
             Assert.DoesNotContain("> Bo Li", phone.WaitFor("company: ____"));
             phone.Type("Search for a person", "li");
@@ -98,7 +95,7 @@ namespace Peltabex.Tests
             phone.WaitFor("Met at the trade fair.");
             var since = server.Lines.Length;
             phone.Send("refresh");
-            Requested("GET cont.localhost /mobile_api/contacts/cont-c1", since);
+            server.WaitForRequest("GET cont.localhost /mobile_api/contacts/cont-c1", since);
             phone.Send("back");
             phone.Tap("> Globex Corp");
             phone.WaitFor(On("Globex Corp", "Show all 2 People"));
@@ -160,7 +157,7 @@ namespace Peltabex.Tests
             var details = phone.WaitFor(On("Dee Vine", "CFO at Globex Corp"));
             Assert.Contains("Mobile  (217) 555-0300", details);
             Assert.Contains("Work  dee@globex.example", details);
-            Requested("POST cont.localhost /mobile_api/contacts", since);
+            server.WaitForRequest("POST cont.localhost /mobile_api/contacts", since);
         }
 
         [Fact]
@@ -201,7 +198,7 @@ namespace Peltabex.Tests
             var details = phone.WaitFor(On("Initech", "Founded 1999."));
             Assert.Contains("1 Ring St Vienna AT", details);
             Assert.Contains("Tier  big", details);
-            Requested("PUT cont.localhost /mobile_api/contacts/cont-c5", since);
+            server.WaitForRequest("PUT cont.localhost /mobile_api/contacts/cont-c5", since);
             phone.Tap("Toolbar: Edit");
             phone.WaitFor(On("Edit Company", "Tier | Big customer"));
         }
@@ -222,7 +219,7 @@ namespace Peltabex.Tests
             server.WaitForConsole(new Regex(@"^HTTP GET cont.localhost /mobile_api/tags/contacts\?tag=lead&limit=25&before_timestamp=\d+ 200$"), since: since);
             phone.Type("Search for a person", "26");
             Assert.DoesNotContain("Lead 25", phone.WaitFor(On("lead", "> Lead 26")));
-            Requested("GET cont.localhost /mobile_api/contacts?q=26&tags=lead", since);
+            server.WaitForRequest("GET cont.localhost /mobile_api/contacts?q=26&tags=lead", since);
             phone.Tap("> Lead 26");
             phone.WaitFor(new Regex(@"^Title: Lead 26\n[\s\S]*#\d+ lead\n"));
             phone.Tap("lead");

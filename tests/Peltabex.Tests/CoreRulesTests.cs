@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using Peltabex.Api;
 using Peltabex.Data;
 using Peltabex.Lib;
-using TinyMessenger;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
 
@@ -94,21 +93,6 @@ namespace Peltabex.Tests
             var noToken = AuthResponse.Build(creds, new Session(JObject.Parse(@"{""token"":"" ""," + Accounts + "}")));
             Assert.Equal(AuthResponseStatus.Failure, noToken.Status);
             Assert.Equal(AuthResponseStatus.Failure, AuthResponse.Build(creds).Status);
-        }
-
-        private class Ping : GenericTinyMessage<int> { public Ping(object sender, int n) : base(sender, n) { } }
-
-        [Fact]
-        public void HubDeliversAtOnceUntilTheTokenIsDisposed()
-        {
-            var hub = new TinyMessengerHub();
-            var got = 0;
-            var token = hub.Subscribe<Ping>(m => got += m.Content);
-            hub.Publish(new Ping(this, 2));
-            Assert.Equal(2, got);
-            token.Dispose();
-            hub.Publish(new Ping(this, 5));
-            Assert.Equal(2, got);
         }
 
         [Fact]

@@ -89,11 +89,7 @@ namespace Peltabex.Tests
         public void FeedbackFromTheSignInScreenGoesWithoutAName()
         {
             using var phone = new Phone(server);
-            phone.WaitFor("[Learn more]");
-            phone.Tap("[Sign In]");
-            phone.Type("your-account.example", "more");
-            phone.Tap("[Next]");
-            phone.WaitFor("Password:");
+            phone.EnterAccount("more");
             phone.Tap("Toolbar: Help");
             var since = server.Lines.Length;
             WriteFeedback(phone, "lost@more.example", "Cannot sign in");
@@ -120,7 +116,7 @@ namespace Peltabex.Tests
         }
 
         [Fact]
-        public void NewButtonOffersWhatFitsAndCancelDoesNothing()
+        public void NewButtonOffersWhatFitsAndCancelDoesNothing()   // on a contact it offers New Note: ActivityTests
         {
             using var phone = new Phone(server);
             phone.SignIn("more", "nia@more.example", "secret");
@@ -130,14 +126,6 @@ namespace Peltabex.Tests
             Assert.DoesNotContain("New Note", sheet);
             phone.Tap("[Cancel]");
             Assert.Contains("Title: Recent Activity", phone.WaitFor("Link: New"));
-            phone.Tap("Tab: tab_contacts");
-            phone.WaitFor("Ola Contact");
-            phone.Tap("Ola Contact");
-            phone.WaitFor("[Details]");
-            phone.Tap("Link: New");
-            Assert.Contains("[New Note]", phone.WaitFor("Action sheet"));
-            phone.Tap("[New Note]");
-            Assert.Contains("Regarding Ola Contact", phone.WaitFor("Title: New Note"));
         }
 
         [Fact]

@@ -41,12 +41,7 @@ namespace Peltabex.Tests
         {
             using var phone = new Phone(server);
             var since = server.Lines.Length;
-            phone.WaitFor("[Learn more]");
-            phone.Tap("[Sign In]");
-            phone.WaitFor("[Help finding your account]");
-            phone.Type("your-account.example", "sess");
-            phone.Tap("[Next]");
-            phone.WaitFor("Password:");
+            phone.EnterAccount("sess");
             phone.Type("Email:", "tia@sess.example");
             phone.Type("Password:", "secret");
             phone.Tap("[Sign In]");
@@ -130,17 +125,19 @@ namespace Peltabex.Tests
         }
 
         [Fact]
-        public void SignedOutStaysSignedOutAfterRestart()
+        public void SignOutRevokesTheSessionAndStaysAfterRestart()
         {
             string dir;
             using (var phone = new Phone(server))
             {
                 phone.SignIn("sess", "sid@sess.example", "secret");
+                var revoked = server.Lines.Length;
                 phone.Tap("Tab: tab_more");
                 phone.Tap("[Sign Out]");
                 phone.WaitFor("Action sheet");
                 phone.Tap("[Sign Out]");
                 phone.WaitFor("[Learn more]");
+                server.WaitForRequest("POST api.localhost /mobile_api/sessions/revoke", revoked);
                 dir = phone.DataDir;
                 phone.Quit();
             }

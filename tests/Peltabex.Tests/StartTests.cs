@@ -1,4 +1,4 @@
-// The start job through the phone: loading page, then welcome; offline page and Retry; sign-out revokes the session.
+// The start job through the phone: loading page, then welcome; offline page and Retry. Sign-out and its revoke: SessionTests.
 using System;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -35,20 +35,6 @@ namespace Peltabex.Tests
                 phone.WaitFor("[Learn more]", TimeSpan.FromSeconds(40));
             }
             finally { await server.StartAsync(); }
-        }
-
-        [Fact]
-        public void SignOutRevokesTheSession()
-        {
-            using var phone = new Phone(server);
-            phone.SignIn("start", "sam@start.example", "secret");
-            var since = server.Lines.Length;
-            phone.Tap("Tab: tab_more");
-            phone.Tap("[Sign Out]");
-            phone.WaitFor("Action sheet");
-            phone.Tap("[Sign Out]");
-            phone.WaitFor("[Learn more]");
-            server.WaitForConsole(new Regex(@"^HTTP POST api\.localhost /mobile_api/sessions/revoke 200$"), since: since);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Peltabex.Tests
         // Waits for the server's answer, then a moment for the app to take it in.
         void AwaitRequest(string request, int since)
         {
-            server.WaitForConsole(new Regex("^HTTP " + Regex.Escape(request) + @"\S* 200$"), since: since);
+            server.WaitForRequest(request, since, prefix: true);
             System.Threading.Thread.Sleep(500);
         }
 

@@ -15,19 +15,17 @@ namespace Peltabex.Lib
     private readonly Func<IField, Task> _perform;
     private readonly Func<IField, bool> _canPerform;
 
-    public Type FieldType { get; }
     public string Name { get; }
     public bool RequireConfirmation { get; set; }
 
-    public ContactAction(Type fieldType, string name, Func<IField, Task> perform, Func<IField, bool> canPerform)
+    public ContactAction(string name, Func<IField, Task> perform, Func<IField, bool> canPerform)
     {
-      FieldType = fieldType;
       Name = name;
       _perform = perform;
       _canPerform = canPerform;
     }
 
-    public bool CanPerform(IField field) => FieldType.IsInstanceOfType(field) && _canPerform(field);
+    public bool CanPerform(IField field) => _canPerform(field);
 
     public Task PerformAsync(IField field) => _perform(field);
   }
@@ -54,7 +52,7 @@ namespace Peltabex.Lib
 
     protected void RegisterAction<TField>(string name, Func<TField, Task> perform, Func<TField, bool> canPerform = null) where TField : IField
     {
-      _actions.Add(new ContactAction(typeof(TField), name, f => perform((TField)f), f => canPerform == null || canPerform((TField)f)));
+      _actions.Add(new ContactAction(name, f => perform((TField)f), f => f is TField t && (canPerform == null || canPerform(t))));
     }
 
     public IList<ContactAction> ActionsForField(IField field)

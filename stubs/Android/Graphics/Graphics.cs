@@ -9,7 +9,6 @@ namespace Android.Graphics
         readonly int argb;
         public Color(int argb) { this.argb = argb; }
         public Color(int r, int g, int b, int a) { argb = (a & 0xFF) << 24 | (r & 0xFF) << 16 | (g & 0xFF) << 8 | (b & 0xFF); }
-        public int ToArgb() => argb;
         public static implicit operator int(Color color) => color.argb;
     }
 

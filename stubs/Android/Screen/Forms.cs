@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms' Android platform start-up (Xamarin.Forms.Forms, its platform services, device
-// info and system resources) and the attributes by which a head exports its renderers and cells.
+// info and system resources) and the attribute by which a head exports its renderers.
 using System;
 using System.IO;
 using System.Linq;
@@ -18,12 +18,6 @@ namespace Xamarin.Forms
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
     }
 
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class ExportCellAttribute : HandlerAttribute
-    {
-        public ExportCellAttribute(Type handler, Type target) : base(handler, target) { }
-    }
-
     public static class Forms
     {
         [Obsolete("Context is obsolete as of version 2.5. Please use a local context instead.")]
@@ -36,7 +30,7 @@ namespace Xamarin.Forms
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
-            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportCellAttribute) });
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
         }
 
         sealed class PhoneInfo : DeviceInfo

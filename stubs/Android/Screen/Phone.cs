@@ -26,9 +26,6 @@ namespace AndroidStandIn
         static long renderedAt = -1;
         static readonly SemaphoreSlim printed = new SemaphoreSlim(0);
 
-        // The screen as last printed (without the --- lines).
-        public static string LastScreen => lastScreen;
-
         // Creates the activity (intent MAIN) on a new main loop, runs it to resumed and waits for the first screen.
         public static void Launch(Type activityType)
         {

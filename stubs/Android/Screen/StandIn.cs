@@ -1,6 +1,5 @@
 // Stand-in for the phone itself: the app's private folder, the screen the user reads and the hands that
 // answer its dialogs. The Android SDK and plug-in stand-ins call these; AndroidHost starts them.
-// (Contract laid down by the lead; the Screen owner fills in the bodies. Signatures stay.)
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

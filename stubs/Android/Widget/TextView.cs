@@ -19,7 +19,7 @@ namespace Android.Widget
         public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
 
         Java.Lang.ICharSequence textFormatted;
-        public Java.Lang.ICharSequence TextFormatted
+        Java.Lang.ICharSequence TextFormatted
         {
             get => textFormatted;
             set { textFormatted = value; AndroidStandIn.Screen.Invalidate(); }

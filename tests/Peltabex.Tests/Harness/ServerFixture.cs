@@ -69,6 +69,10 @@ namespace Peltabex.Tests
                 }
         }
 
+        /// <summary>Waits for the line "HTTP {request} 200" (with <paramref name="prefix"/>: any path/query continuing it).</summary>
+        public Match WaitForRequest(string request, int since = 0, bool prefix = false) =>
+            WaitForConsole(new Regex("^HTTP " + Regex.Escape(request) + (prefix ? @"\S*" : "") + " 200$"), since: since);
+
         public string Tail(int count) { lock (lines) return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - count))); }
 
         Task IAsyncLifetime.InitializeAsync() => StartAsync();
