@@ -40,6 +40,7 @@ namespace Peltabex.Tests
             server.WaitForConsole(new Regex(@"GET feed\.localhost /mobile_api/recordings\?limit=25&before_timestamp=\d+ 200"));
             phone.Send("refresh");
             server.WaitForConsole(new Regex(@"GET feed\.localhost /mobile_api/recordings\?limit=25&after_timestamp=\d+ 200"));
+            phone.WaitFor("(rows 1-10 of");
         }
 
         [Fact]
@@ -63,6 +64,7 @@ namespace Peltabex.Tests
             phone.WaitFor("Browser opens https://offer.example/spring");
             phone.Tap("Link: Carla Client");
             phone.WaitFor("Title: Carla Client");
+            Assert.DoesNotContain("Unhandled exception", phone.Output);
         }
 
         [Fact]

@@ -212,7 +212,14 @@ namespace Peltabex.Tests
             Assert.Contains("-- L --", phone.WaitFor(On("Tags", "> vip")));
             phone.Tap("> lead");
             phone.WaitFor(On("lead", "> Lead 10"));
+            // Back on Tags, which reloads its list, the first tap opens the tag.
             var since = server.Lines.Length;
+            phone.Send("back");
+            server.WaitForRequest("GET cont.localhost /mobile_api/tags", since, prefix: true);
+            System.Threading.Thread.Sleep(500);
+            phone.Tap("> lead");
+            phone.WaitFor(On("lead", "> Lead 10"));
+            since = server.Lines.Length;
             phone.Send("scroll");
             phone.Send("scroll");
             phone.WaitFor(On("lead", "> Lead 27"));

@@ -108,6 +108,17 @@ namespace Peltabex.Tests
             phone.WaitFor("*** Alert: Not Found ***");
             phone.Tap("[OK]");
             Assert.Contains($"> {Unchecked} | Lost in transit", phone.WaitFor("Lost in transit"));
+
+            // On a contact's Tasks tab the row shows each saved state too.
+            phone.Tap("Chase the invoice");
+            phone.Tap("Link: Quill Ltd");
+            phone.WaitFor("Title: Quill Ltd");
+            phone.Tap("[Tasks]");
+            phone.WaitFor($"> {Unchecked} | Chase the invoice");
+            TapCheckbox(phone, "Chase the invoice");
+            phone.WaitFor($"> {Checked} | Chase the invoice");
+            TapCheckbox(phone, "Chase the invoice");
+            phone.WaitFor($"> {Unchecked} | Chase the invoice");
         }
 
         [Fact]

@@ -130,7 +130,11 @@ namespace AndroidStandIn
                 case "refresh":
                     var list = lists.FirstOrDefault(l => l.IsPullToRefreshEnabled && l.RefreshAllowed && l.IsEnabled && !l.IsRefreshing);
                     if (list == null) Error("nothing to refresh");
-                    else ((IListViewController)list).SendRefreshing();
+                    else
+                    {
+                        Printer.ScrollToTop(list);
+                        ((IListViewController)list).SendRefreshing();
+                    }
                     break;
                 case "back":
                     if (dialog != null)
@@ -210,9 +214,10 @@ namespace AndroidStandIn
             var printer = new Printer();
             printer.Print(App, activity.ContentViews.ToList());
             var text = string.Join("\n", printer.Lines);
+            (targets, lists) = (printer.Targets, printer.Lists);
             if (force || text != lastScreen)
             {
-                (lastScreen, targets, lists) = (text, printer.Targets, printer.Lists);
+                lastScreen = text;
                 Screen.Print("--- screen ---\n" + text + (text.Length > 0 ? "\n" : "") + "--- end ---");
                 if (force)
                 {

@@ -347,8 +347,8 @@ namespace AndroidStandIn
                 if (!state.Cells.TryGetValue(key, out var cell))
                     try { state.Cells[key] = cell = list[i]; }
                     catch (Exception e) { MainLoop.Report(e); Add("> (row failed: " + e.GetType().Name + ")"); continue; }
-                // As the platform's adapter does when it shows a row: the cell is bound to the row's item.
-                if (item != null && !ReferenceEquals(cell.BindingContext, item)) cell.BindingContext = item;
+                // As the platform's adapter does when a row comes into view: the cell is bound to the row's item.
+                if (item != null && !state.Shown.Contains(key) && !ReferenceEquals(cell.BindingContext, item)) cell.BindingContext = item;
                 var (group, index) = (g, i);
                 Row(cell, () =>
                 {
@@ -389,6 +389,9 @@ namespace AndroidStandIn
             lv.IsPlatformEnabled = true;
             return state;
         }
+
+        // Pull to refresh is done at a list's top: the `refresh` command shows the list from its first row.
+        public static void ScrollToTop(ListView lv) => lists.GetValue(lv, Hook).Offset = 0;
 
         // The `scroll` command: the next 10 rows of each list on the screen that has more.
         public static bool Scroll(IEnumerable<ListView> shown)

@@ -137,14 +137,14 @@ namespace Peltabex.UI.Recordings
                 return Task.CompletedTask;
             };
             // The renderer loads the body once Source is set; waiting for the load here would hold
-            // up the state machine.
-            _model.PerformRendering = () =>
+            // up the state machine. Stateless may run this off the main thread, where the renderer
+            // would load while the screen creates it, so Source is set on the main thread.
+            _model.PerformRendering = () => DeviceExtensions.BeginInvokeOnMainThreadAsync(() =>
             {
                 var html = _model.RecordingBodySource;
                 if (html != null)
                     _bodyView.Source = new HtmlSource(html, new Uri(App.Env.BaseUrl), "recording.html");
-                return Task.CompletedTask;
-            };
+            });
             _model.PendingCommentCreated += (sender, e) =>
             {
                 _commentList.ScrollTo(e.Comment, ScrollToPosition.End, true);
