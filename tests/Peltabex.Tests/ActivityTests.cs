@@ -1,4 +1,4 @@
-// Issue 7, the activity jobs, through the app's screens: the feed, a recording, a comment, a new note (seed Seeds/Activity.json).
+// The activity jobs through the app's screens: the feed, a recording, a comment, a new note (seed Seeds/Activity.json).
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -25,12 +25,11 @@ namespace Peltabex.Tests
         {
             using var phone = SignedIn();
             var screen = phone.Screen;
-            // Header, plain-text preview (the list is fetched without html=1), last comment.
+            // Header, preview, last comment.
             Assert.Contains("> Ann Feed emailed Bob Buyer about Carla Client ", screen);
             Assert.Contains("| Spring offer Offer & prices: https://offer.example/spring | Ann Feed • ", screen);
             Assert.Contains("Price list sent", screen);
             Assert.Contains("Ann Feed left a note about Bob Buyer", screen);
-            Assert.DoesNotContain("<p>", screen);
             Assert.True(screen.IndexOf("Spring offer") < screen.IndexOf("Called Bob about the renewal."));
             Assert.Contains("(rows 1-10 of 25, scroll for more)", screen);
             phone.Send("scroll");

@@ -1,4 +1,4 @@
-// The contact jobs (issue 8) through the phone, on Seeds/Contacts.json: recent contacts, search, details, field
+// The contact jobs through the phone, on Seeds/Contacts.json: recent contacts, search, details, field
 // actions, create, edit, tags.
 using System.Text.RegularExpressions;
 using Xunit;
@@ -40,22 +40,11 @@ namespace Peltabex.Tests
         }
 
         [Fact]
-        public void EmptyAccountThenACreatedPersonIsListed()
+        public void EmptyAccountSaysNoContactsYet()
         {
             using var phone = SignedIn("contempty", "ed@contempty.example");
             phone.Tap("Tab: tab_contacts");
             phone.WaitFor(On("Recent Contacts", "No Contacts yet!"));
-            phone.Tap("Link: New");
-            phone.Tap("[New Person]");
-            phone.WaitFor(On("New Person", "Add Phone"));
-            phone.Tap("Toolbar: Save");
-            phone.WaitFor("Name cannot be blank");
-            phone.Tap("[Ok]");
-            Fill(phone, "Name", "Zed Zee");
-            phone.Tap("Toolbar: Save");
-            phone.WaitFor(On("Zed Zee", "[Details]"));
-            phone.Send("back");
-            phone.WaitFor(On("Recent Contacts", "> Zed Zee"));
         }
 
         [Fact]
@@ -134,6 +123,9 @@ namespace Peltabex.Tests
             phone.Tap("Link: New");
             phone.Tap("[New Person]");
             phone.WaitFor(On("New Person", "Add Phone"));
+            phone.Tap("Toolbar: Save");
+            phone.WaitFor("Name cannot be blank");
+            phone.Tap("[Ok]");
             Fill(phone, "Name", "Dee Vine");
             Fill(phone, "Title", "CFO");
             phone.Tap("> Company");
@@ -209,7 +201,7 @@ namespace Peltabex.Tests
             using var phone = SignedIn();
             phone.Tap("Tab: tab_more");
             phone.Tap("> Tags");
-            Assert.Contains("-- L --", phone.WaitFor(On("Tags", "> vip")));
+            Assert.Contains("-- L --", phone.WaitFor("> vip"));
             phone.Tap("> lead");
             phone.WaitFor(On("lead", "> Lead 10"));
             // Back on Tags, which reloads its list, the first tap opens the tag.

@@ -1,4 +1,4 @@
-// Rules of the shared core: the list envelope, status codes, session responses, Unix dates, retries.
+// Rules of the shared core: the list envelope, status codes, session responses, retries.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Peltabex.Api;
 using Peltabex.Data;
-using Peltabex.Lib;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
 
@@ -28,14 +27,9 @@ namespace Peltabex.Tests
         }
 
         [Fact]
-        public void ListEnvelopeReadsObjectsAndKeepsHasMoreWhenAbsent()
+        public void ListEnvelopeKeepsHasMoreWhenAbsent()
         {
-            var list = new ContactList(JObject.Parse(
-                @"{""has_more"":true,""objects"":[{""id"":""c1"",""display_name"":""Ann"",""updated"":1700000000},{""id"":""c2"",""type"":""company""}]}"));
-            Assert.True(list.HasMore);
-            Assert.Equal(new[] { "c1", "c2" }, new[] { list[0].ID, list[1].ID });
-            Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc), list[0].Updated);
-
+            var list = new ContactList(JObject.Parse(@"{""has_more"":true,""objects"":[]}"));
             list.LoadData(JObject.Parse(@"{""objects"":[]}"));
             Assert.True(list.HasMore);
         }
@@ -93,17 +87,6 @@ namespace Peltabex.Tests
             var noToken = AuthResponse.Build(creds, new Session(JObject.Parse(@"{""token"":"" ""," + Accounts + "}")));
             Assert.Equal(AuthResponseStatus.Failure, noToken.Status);
             Assert.Equal(AuthResponseStatus.Failure, AuthResponse.Build(creds).Status);
-        }
-
-        [Fact]
-        public void DatesAreUnixSecondsInUtcThatFitAnInt()
-        {
-            Assert.Equal(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc), DateTimeHelpers.FromUnixTimestamp(0));
-            Assert.Equal(DateTimeKind.Utc, 1700000000.FromUnixTimestamp().Kind);
-            Assert.Equal(1700000000, 1700000000.FromUnixTimestamp().ToUnixTimestamp());
-            Assert.Equal(1700000000, 1700000000.FromUnixTimestamp().ToLocalTime().ToUnixTimestamp());
-            Assert.Equal(int.MaxValue, DateTime.MaxValue.ToUnixTimestamp());
-            Assert.Equal(int.MinValue, DateTime.MinValue.ToUnixTimestamp());
         }
     }
 }

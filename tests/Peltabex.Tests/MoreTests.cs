@@ -1,4 +1,4 @@
-// Issue 10 through the phone: the More tab, developer mode and tools, feedback to the relay (also from the sign-in
+// The More tab's jobs through the phone: the More tab, developer mode and tools, feedback to the relay (also from the sign-in
 // and offline screens), the floating New button and web links. The offline page's Retry is StartTests'.
 using System;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// The session jobs through the phone (issue 6): sign in with its mistakes, two-factor, account and password help with
+// The session jobs through the phone: sign in with its mistakes, two-factor, account and password help with
 // the guest pass link, restore, switch account, sign out. Seed: Seeds/Session.json.
 using System.Text.RegularExpressions;
 using Xunit;

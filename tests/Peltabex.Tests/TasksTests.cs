@@ -1,4 +1,4 @@
-// The task jobs (issue 9) through the phone, on Seeds/Tasks.json: list and paging, complete, details, create, edit, delete.
+// The task jobs through the phone, on Seeds/Tasks.json: list and paging, complete, details, create, edit, delete.
 using System;
 using System.Globalization;
 using System.Linq;

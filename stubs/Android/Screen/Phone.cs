@@ -27,7 +27,7 @@ namespace AndroidStandIn
         static readonly SemaphoreSlim printed = new SemaphoreSlim(0);
 
         // Creates the activity (intent MAIN) on a new main loop, runs it to resumed and waits for the first screen.
-        public static void Launch(Type activityType)
+        static void Launch(Type activityType)
         {
             (App, appeared, lastScreen, targets, lists, quitting, renderedAt) = (null, new List<Page>(), null, new List<Target>(), new List<ListView>(), false, -1);
             lock (Screen.Dialogs) Screen.Dialogs.Clear();
@@ -47,7 +47,7 @@ namespace AndroidStandIn
         }
 
         // Runs one command line on the main loop and waits for the screen it leads to; false once the app has closed.
-        public static bool Command(string line)
+        static bool Command(string line)
         {
             line = line.Trim();
             if (line.Length == 0) return true;

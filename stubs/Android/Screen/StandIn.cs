@@ -25,11 +25,8 @@ namespace AndroidStandIn
 
     public static partial class Screen
     {
-        // Where the screen is printed (the terminal; a test may put its own writer here before launch).
-        public static System.IO.TextWriter Output = Console.Out;
-
         // One line to the terminal (thread-safe), e.g. what the phone would open.
-        public static void Print(string line) { lock (typeof(Screen)) { Output.WriteLine(line); Output.Flush(); } }
+        public static void Print(string line) { lock (typeof(Screen)) { Console.Out.WriteLine(line); Console.Out.Flush(); } }
 
         // The Acr.UserDialogs loading dialog: shown on the screen until disposed.
         public static IDisposable ShowLoading(string title)

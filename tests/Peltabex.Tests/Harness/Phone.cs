@@ -1,5 +1,5 @@
-// The app as the user launches it: `dotnet AndroidHost.dll --data DIR` (stubs/AndroidHost), driven by the commands of
-// DESIGN.md ("The screen and the user's input") on its stdin, its printed screens read from its stdout.
+// The app as the user launches it: `dotnet AndroidHost.dll --data DIR` (stubs/AndroidHost), driven by the screen's
+// commands (README.md) on its stdin, its printed screens read from its stdout.
 // Each screen ("--- screen ---" ... "--- end ---") and each other line (Toast:, Error:, Browser opens ...) is one entry.
 using System;
 using System.Collections.Generic;
