@@ -207,8 +207,7 @@ namespace Peltabex.Tests
             // Back on Tags, which reloads its list, the first tap opens the tag.
             var since = server.Lines.Length;
             phone.Send("back");
-            server.WaitForRequest("GET cont.localhost /mobile_api/tags", since, prefix: true);
-            System.Threading.Thread.Sleep(500);
+            server.AwaitRequest("GET cont.localhost /mobile_api/tags", since);
             phone.Tap("> lead");
             phone.WaitFor(On("lead", "> Lead 10"));
             since = server.Lines.Length;

@@ -46,13 +46,6 @@ namespace Peltabex.Tests
             phone.Send(when.ToString("'pick 'yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture));
         }
 
-        // Waits for the server's answer, then a moment for the app to take it in.
-        void AwaitRequest(string request, int since)
-        {
-            server.WaitForRequest(request, since, prefix: true);
-            System.Threading.Thread.Sleep(500);
-        }
-
         [Fact]
         public void ListGroupsTasksShowMorePagesAndRefreshReloads()
         {
@@ -65,14 +58,14 @@ namespace Peltabex.Tests
             var since = server.Lines.Length;
             phone.Tap("Show 2 More");
             phone.WaitFor("Title: Later Tasks");
-            AwaitRequest("GET task.localhost /mobile_api/tasks?frame=later&created_at=", since);
+            server.AwaitRequest("GET task.localhost /mobile_api/tasks?frame=later&created_at=", since);
             phone.WaitFor("of 12, scroll for more");
             phone.Send("scroll");
             Assert.Contains("Later 01", phone.WaitFor("Later 01"));
             phone.Send("back");
             since = server.Lines.Length;
             phone.Send("refresh");
-            AwaitRequest("GET task.localhost /mobile_api/tasks", since);
+            server.AwaitRequest("GET task.localhost /mobile_api/tasks", since);
         }
 
         [Fact]
@@ -88,11 +81,11 @@ namespace Peltabex.Tests
             using var phone = OpenTasks();
             var since = server.Lines.Length;
             TapCheckbox(phone, "Book the van");
-            AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t4/complete", since);
+            server.AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t4/complete", since);
             Assert.Contains($"> {Checked} | Book the van", phone.WaitFor($"> {Checked} | Book the van"));
             since = server.Lines.Length;
             TapCheckbox(phone, "Book the van");
-            AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t4/incomplete", since);
+            server.AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t4/incomplete", since);
             phone.WaitFor($"> {Unchecked} | Book the van");
 
             // The task is gone from the server: the details page and then the list row each show the error and revert.
@@ -141,7 +134,7 @@ namespace Peltabex.Tests
             phone.WaitFor("Visible to");
             var since = server.Lines.Length;
             phone.Tap(Unchecked);
-            AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t5/complete", since);
+            server.AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t5/complete", since);
             phone.Tap("Toolbar: Edit");
             phone.WaitFor("Title: Edit Task");
             phone.Type("Editor:", "Write the final report");
@@ -172,7 +165,7 @@ namespace Peltabex.Tests
             phone.WaitFor("Category | Visit");
             var since = server.Lines.Length;
             phone.Tap("Toolbar: Save");
-            AwaitRequest("POST task.localhost /mobile_api/tasks", since);
+            server.AwaitRequest("POST task.localhost /mobile_api/tasks", since);
             phone.WaitFor("Title: Quill Ltd");
             phone.Send("back");
             phone.Send("back");
@@ -198,7 +191,7 @@ namespace Peltabex.Tests
             phone.WaitFor("Title: Edit Task");
             var since = server.Lines.Length;
             phone.Tap("Toolbar: Save");
-            AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t6", since);
+            server.AwaitRequest("PUT task.localhost /mobile_api/tasks/task-t6", since);
             phone.WaitFor("Complete by | " + due.ToString("ddd, MMM d, yyyy h:mm tt", CultureInfo.InvariantCulture));
             phone.Send("back");
             phone.WaitFor("| Plan the spring fair");

@@ -29,9 +29,6 @@ namespace AndroidStandIn
         // Creates the activity (intent MAIN) on a new main loop, runs it to resumed and waits for the first screen.
         static void Launch(Type activityType)
         {
-            (App, appeared, lastScreen, targets, lists, quitting, renderedAt) = (null, new List<Page>(), null, new List<Target>(), new List<ListView>(), false, -1);
-            lock (Screen.Dialogs) Screen.Dialogs.Clear();
-            while (printed.Wait(0)) { }
             Loop = new MainLoop { Idle = OnIdle };
             Loop.Invoke(() =>
             {

@@ -73,6 +73,13 @@ namespace Peltabex.Tests
         public Match WaitForRequest(string request, int since = 0, bool prefix = false) =>
             WaitForConsole(new Regex("^HTTP " + Regex.Escape(request) + (prefix ? @"\S*" : "") + " 200$"), since: since);
 
+        /// <summary>WaitForRequest with <paramref name="request"/> as a prefix, then a moment for the app to take the answer in.</summary>
+        public void AwaitRequest(string request, int since)
+        {
+            WaitForRequest(request, since, prefix: true);
+            Thread.Sleep(500);
+        }
+
         public string Tail(int count) { lock (lines) return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - count))); }
 
         Task IAsyncLifetime.InitializeAsync() => StartAsync();
