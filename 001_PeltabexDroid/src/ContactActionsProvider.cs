@@ -121,8 +121,8 @@ namespace Peltabex.Droid
 			}
 
 			// geo:0,0 with a query makes the maps app search the text instead of using
-			// coordinates.
-			var mapsUri = new System.Uri(string.Format("geo:0,0?q={0}", sb));
+			// coordinates. The text is encoded, so a "#" or "&" in it stays part of the query.
+			var mapsUri = new System.Uri(string.Format("geo:0,0?q={0}", System.Uri.EscapeDataString(sb.ToString())));
 
 			var activity = new Intent(Intent.ActionView, mapsUri.ToAndroidUri());
 			await StartActivity(activity);

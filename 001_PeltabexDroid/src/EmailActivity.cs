@@ -34,15 +34,17 @@ namespace Peltabex.Droid
             email.PutExtra(Android.Content.Intent.ExtraSubject, subject);
             email.PutExtra(Android.Content.Intent.ExtraText, body);
             var file = new Java.IO.File(logFile);
-            // Marks the log readable before its file URI is handed to another app; the second
-            // argument limits it to the owner.
+            // The log stays readable by this app alone; the mail app reads it through the content
+            // URI of the app's file provider, with the read permission the intent grants.
             file.SetReadable(true, true);
-            email.PutExtra(Android.Content.Intent.ExtraStream, Android.Net.Uri.FromFile(file));
+            email.PutExtra(Android.Content.Intent.ExtraStream, Android.Support.V4.Content.FileProvider.GetUriForFile(this, PackageName + ".fileprovider", file));
+            email.AddFlags(ActivityFlags.GrantReadUriPermission);
             email.SetType("message/rfc822");
 
             // Request code 1 is not checked in OnActivityResult; any result deletes the log and
-            // closes this activity.
-            StartActivityForResult(email, 1);
+            // closes this activity. A recreated activity (savedState set) has started it already.
+            if (savedState == null)
+                StartActivityForResult(email, 1);
         }
 
         protected override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)

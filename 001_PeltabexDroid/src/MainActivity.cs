@@ -55,6 +55,7 @@ namespace Peltabex.Droid
     {
         private FloatingNewButton newButton;
         private ILogger Logger;
+        private UnhandledExceptionEventHandler unhandledExceptionHandler;
 
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -92,12 +93,13 @@ namespace Peltabex.Droid
             Logger.Trace();
 
             // The handler logs the fatal exception and then closes and flushes Serilog, so
-            // buffered log events are written before the process ends.
-            System.AppDomain.CurrentDomain.UnhandledException += (sender, e) =>
+            // buffered log events are written before the process ends. OnDestroy removes it.
+            unhandledExceptionHandler = (sender, e) =>
             {
                 Logger.TraceFatalException(e.ExceptionObject as Exception, "AppDomain.CurrentDomain.UnhandledException");
                 Serilog.Log.CloseAndFlush();
             };
+            System.AppDomain.CurrentDomain.UnhandledException += unhandledExceptionHandler;
 
             CachedImageRenderer.Init(false);
 
@@ -176,6 +178,7 @@ namespace Peltabex.Droid
         protected override void OnDestroy()
         {
             Logger.Trace();
+            System.AppDomain.CurrentDomain.UnhandledException -= unhandledExceptionHandler;
             base.OnDestroy();
         }
 

@@ -4,6 +4,14 @@ namespace Peltabex.Droid {
 	
 	public partial class Resource {
 		
+		public partial class Drawable {
+			
+			public const int ic_new = 2131165490;
+			
+			private Drawable() {
+			}
+		}
+		
 		public partial class Layout {
 			
 			public const int Tabbar = 2131427422;

@@ -1,8 +1,5 @@
 // The activity jobs through the app's screens: the feed, a recording, a comment, a new note (seed Seeds/Activity.json).
 using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -79,43 +76,25 @@ namespace Peltabex.Tests
             phone.WaitFor(new Regex(@"> Ann Feed \| [^|]+ \| Great call\n[\s\S]*\[Add Comment\]"));
             server.WaitForRequest("POST feed.localhost /mobile_api/recordings/feed-r2/comments");
 
-            // The server now holds the next request, then answers 500.
-            await server.StopAsync();
-            var held = new TaskCompletionSource();
-            var fake = new TcpListener(IPAddress.IPv6Any, 80);
-            fake.Server.DualMode = true;
-            fake.Start();
-            var answer = Task.Run(async () =>
-            {
-                using var client = await fake.AcceptTcpClientAsync();
-                await held.Task;
-                var stream = client.GetStream();
-                while (client.Available > 0) await stream.ReadAsync(new byte[client.Available]);
-                await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 500 Internal Server Error\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
-            });
-            try
+            // The server now holds the next request, then answers 500; Add Comment meanwhile leaves the save alone.
+            await using (var held = await server.HoldRequestsAsync())
             {
                 phone.Tap("[Add Comment]");
                 phone.WaitFor("Write a comment: ____");
                 phone.Type("Write a comment", "Second try");
                 phone.Tap("[Save]");
                 phone.WaitFor(new Regex(@"> Ann Feed \| [^|]+ \| Saving\.\.\. \| Second try"));
-                held.SetResult();
-                await answer;
+                phone.Tap("[Add Comment]");
+                held.Release();
                 Assert.DoesNotContain("| Second try", phone.WaitFor("*** Alert: Error saving comment ***"));
                 phone.Tap("OK");
                 phone.WaitFor("Write a comment: Second try");
             }
-            finally
-            {
-                held.TrySetResult();
-                fake.Stop();
-                await server.StartAsync();
-            }
+            Assert.DoesNotContain("Unhandled exception", phone.Output);
         }
 
         [Fact]
-        public void NewNoteOnAContactShowsInItsActivity()
+        public async Task NewNoteOnAContactShowsInItsActivity()
         {
             using var phone = SignedIn();
             phone.Tap("Link: Bob Buyer");
@@ -137,6 +116,22 @@ namespace Peltabex.Tests
             phone.WaitFor("Title: Recent Activity");
             phone.Send("refresh");
             phone.WaitFor(new Regex(@"#6 > Ann Feed left a note about Bob Buyer [^|]+ \| Met Bob at the fair"));
+
+            // A second Save while the first is running saves nothing more (the server holds the first, then answers 500).
+            phone.Tap("Link: Bob Buyer");
+            phone.WaitFor("Title: Bob Buyer");
+            phone.Tap("Link: New");
+            phone.Tap("[New Note]");
+            phone.WaitFor("Title: New Note");
+            phone.Type("Editor", "Bob called back");
+            await using var held = await server.HoldRequestsAsync();
+            phone.Tap("Toolbar: Save");
+            phone.Tap("Toolbar: Save");
+            held.WaitForRequests(1);
+            System.Threading.Thread.Sleep(1000);
+            Assert.Single(held.Requests);
+            held.Release();
+            phone.WaitFor("*** Alert: Error saving note ***");
         }
     }
 }

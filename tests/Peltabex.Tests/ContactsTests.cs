@@ -73,7 +73,7 @@ namespace Peltabex.Tests
             OpenAnn(phone);
             var details = phone.Screen;
             foreach (var row in new[] { "CEO at Globex Corp", " vip", " customer", "Company  Globex Corp", "Mobile  ", "555-0199",
-                "Work  ann@globex.example", "Work  https://globex.example/ann", "Work  1 Main St Springfield IL, 62701 US",
+                "Work  ann@globex.example", "Work  https://globex.example/ann", "Work  1 Main St #4 Springfield IL, 62701 US",
                 "Twitter  @annlee", "LinkedIn  /in/annlee", "skype (Work)  annlee", "Birthday  May 1", "Tier  big" })
                 Assert.Contains(row, details);
             phone.Tap("[Activity]");
@@ -106,7 +106,7 @@ namespace Peltabex.Tests
             phone.WaitFor(new Regex("^Phone opens android.intent.action.SENDTO sms:.*555-0100$"));
             foreach (var (field, opens) in new[] {
                 ("ann@globex.example", "SENDTO mailto:ann@globex.example (EMAIL: ann@globex.example; BCC: dropbox-cora@cont.example)"),
-                ("1 Main St", "VIEW geo:0,0?q=1 Main St,Springfield,IL,62701,US"),
+                ("1 Main St", "VIEW geo:0,0?q=1 Main St %234%2CSpringfield%2CIL%2C62701%2CUS"),
                 ("globex.example/ann", "Browser opens https://globex.example/ann"),
                 ("@annlee", "VIEW https://twitter.com/annlee"), ("/in/annlee", "VIEW https://www.linkedin.com/in/annlee") })
             {

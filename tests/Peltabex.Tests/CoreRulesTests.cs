@@ -84,6 +84,10 @@ namespace Peltabex.Tests
             Assert.Equal(AuthResponseStatus.SuccessPendingChallenge, pending.Status);
             Assert.Equal("CH9", creds.ChallengeId);
 
+            var copy = (SignInCredentials)creds.Copy();   // the copy a response carries keeps its keys to itself
+            copy.ChallengeSecret = "1234";
+            Assert.Null(creds.ChallengeSecret);
+
             var noToken = AuthResponse.Build(creds, new Session(JObject.Parse(@"{""token"":"" ""," + Accounts + "}")));
             Assert.Equal(AuthResponseStatus.Failure, noToken.Status);
             Assert.Equal(AuthResponseStatus.Failure, AuthResponse.Build(creds).Status);

@@ -48,7 +48,9 @@ namespace Peltabex.Tests
                 phone.Tap("> Developer Tools");
                 phone.WaitFor("> View Logs");
                 phone.Tap("> View Logs");
-                Assert.Contains("Toolbar: Refresh", phone.WaitFor("**** Boot"));
+                var logs = phone.WaitFor("**** Boot");
+                Assert.Contains("Toolbar: Refresh", logs);
+                Assert.Matches(@"#\d+ <- 200 OK", logs);   // logged text shows as written, "<" and all
                 System.Threading.Thread.Sleep(1500);   // the log file is flushed each second
                 phone.Tap("Toolbar: Refresh");
                 phone.WaitFor("LogViewerPage] Invoked OnAppearing");

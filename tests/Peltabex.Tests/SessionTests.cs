@@ -37,7 +37,7 @@ namespace Peltabex.Tests
         }
 
         [Fact]
-        public void TwoFactorWrongCodeThenNewCode()
+        public async System.Threading.Tasks.Task TwoFactorServerErrorWrongCodeThenNewCode()
         {
             using var phone = new Phone(server);
             var since = server.Lines.Length;
@@ -48,6 +48,14 @@ namespace Peltabex.Tests
             phone.WaitFor("phone number ending with 77");
             var sms = new Regex(@"^SMS code (\d{4}) to \+15550177");
             var code = int.Parse(server.WaitForConsole(sms, since: since).Groups[1].Value);
+            await using (var held = await server.HoldRequestsAsync())   // the code's check fails on the server: said, and the code can be typed again
+            {
+                held.Release();
+                phone.Type("Code:", code.ToString("D4"));
+                phone.WaitFor("Alert: An error occured");
+                phone.Tap("[OK]");
+                Assert.Contains($"#1 Code: {code:D4}\n", phone.WaitFor("[Send a new code]"));
+            }
             since = server.Lines.Length;
             phone.Type("Code:", ((code + 1) % 10000).ToString("D4"));
             phone.WaitFor("Alert: Wrong Code");

@@ -14,9 +14,9 @@ namespace Peltabex.Droid.Effects
             var textView = Control as TextView;
             if (textView != null)
             {
-                // Sets only the variation bits, without TextClassText, so the keyboard type is
-                // left to the device.
-                textView.InputType = InputTypes.TextVariationPostalAddress;
+                // The text class with the postal address variation gives the postal address
+                // keyboard.
+                textView.InputType = InputTypes.ClassText | InputTypes.TextVariationPostalAddress;
             }
         }
 

@@ -35,15 +35,15 @@ namespace Peltabex.Droid.Lib
                 // not wrap a link again.
                 if (!(spanObj is IClickableObjectHandler))
                 {
+                    // A relative or malformed URL gives no System.Uri, so its span is left as it is.
                     var span = spanObj as URLSpan;
-                    if (span != null)
+                    if (span != null && Uri.TryCreate(span.URL, UriKind.Absolute, out var uri))
                     {
                         var start = buffer.GetSpanStart(spanObj);
                         var end = buffer.GetSpanEnd(spanObj);
                         var flags = buffer.GetSpanFlags(spanObj);
                         buffer.RemoveSpan(spanObj);
-                        // new Uri throws UriFormatException on a relative or malformed URL.
-                        var handler = ClickableObjectHandler<Uri>.Build(new Uri(span.URL), linkHandler);
+                        var handler = ClickableObjectHandler<Uri>.Build(uri, linkHandler);
                         buffer.SetSpan(handler, start, end, flags);
                     }
                 }
@@ -80,8 +80,8 @@ namespace Peltabex.Droid.Lib
 
         public override void OnClick(View widget)
         {
-            // ClickHandler has no default, so a span built without one throws on click.
-            ClickHandler(Object);
+            // A span built without a handler does nothing on click.
+            ClickHandler?.Invoke(Object);
         }
 
         public static ClickableObjectHandler<T> Build(T obj, Action<T> handler)

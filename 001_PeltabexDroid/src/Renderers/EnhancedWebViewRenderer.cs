@@ -130,11 +130,16 @@ namespace Peltabex.Droid.Renderers
 
         string LinkifyHtml(string html)
         {
-            // The 6 is the length of "<body>". For "<html><body>Hi</body></html>", start is 12,
-            // end is 14 and the body is "Hi". The method expects a literal <body> tag and a
-            // closing </body>.
-            var start = html.IndexOf("<body>", StringComparison.InvariantCultureIgnoreCase) + 6;
-            var end = html.IndexOf("</body>", StringComparison.InvariantCultureIgnoreCase);
+            // The body starts after the body tag's ">" and ends at "</body>". For
+            // "<html><body>Hi</body></html>", start is 12, end is 14 and the body is "Hi". Without a
+            // body tag or its closing tag, the whole HTML is the body.
+            var open = html.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
+            var start = open < 0 ? 0 : html.IndexOf('>', open) + 1;
+            var end = html.IndexOf("</body>", start, StringComparison.InvariantCultureIgnoreCase);
+            if (start == 0 || end < 0) {
+                start = 0;
+                end = html.Length;
+            }
 
             var body = html.Substring(start, end - start);
             // The body passes through Android's HTML parser and back through Html.ToHtml, so its

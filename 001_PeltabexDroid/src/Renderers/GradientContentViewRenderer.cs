@@ -36,6 +36,7 @@ namespace Peltabex.Droid.Renderers
             _gradientDrawable = new GradientDrawable();
 
             UpdateGradientColors();
+            UpdateGradientOrientation();
 
             Background = _gradientDrawable;
 
@@ -52,6 +53,13 @@ namespace Peltabex.Droid.Renderers
             _gradientDrawable.SetColors(new int[] { GradientContentView.StartColor.ToAndroid(), GradientContentView.EndColor.ToAndroid() });
         }
 
+        private void UpdateGradientOrientation()
+        {
+            // A vertical gradient runs from top to bottom, a horizontal one from left to right.
+            _gradientDrawable.SetOrientation(GradientContentView.Orientation == GradientOrientation.Horizontal
+                ? GradientDrawable.Orientation.LeftRight : GradientDrawable.Orientation.TopBottom);
+        }
+
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
@@ -66,6 +74,10 @@ namespace Peltabex.Droid.Renderers
                 e.PropertyName == GradientContentView.EndColorProperty.PropertyName) {
                 UpdateGradientColors();
                 Invalidate();
+            }
+
+            if (e.PropertyName == GradientContentView.OrientationProperty.PropertyName) {
+                UpdateGradientOrientation();
             }
 
             // Size changes only redraw, so the gradient fills the new bounds.

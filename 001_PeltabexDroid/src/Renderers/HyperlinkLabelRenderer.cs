@@ -138,12 +138,12 @@ namespace Peltabex.Droid.Renderers
         {
             var markup = Lib.HtmlTools.ParseHtml(html);
             // Auto-linking runs after the HTML is parsed, so plain URLs in the text become links
-            // too; all of them are sent to OnUriSelected.
+            // too; all of them, and the HTML's own links, are sent to OnUriSelected.
             if (Element.AutoLink)
             {
                 Lib.HtmlTools.AutoLink(markup);
-                Lib.HtmlTools.RegisterLinkCallbacks(markup, OnUriSelected);
             }
+            Lib.HtmlTools.RegisterLinkCallbacks(markup, OnUriSelected);
             Control.SetText(markup, TextView.BufferType.Spannable);
         }
 
@@ -156,6 +156,7 @@ namespace Peltabex.Droid.Renderers
             var markup = new SpannableStringBuilder();
             foreach (var span in structuredText.Spans)
             {
+                var isBold = span.IsBold;
                 var start = markup.Length();
                 var end = start + span.Text.Length;
 
@@ -165,14 +166,13 @@ namespace Peltabex.Droid.Renderers
                 // otherwise it is plain text.
                 if (span.IsLink && App.Navigation.CanNavigateTo(span.LinkedObject))
                 {
-                    // This also sets IsBold on the shared span object, so a bold link stays bold
-                    // in later renders.
+                    // Bold for this render only; the shared span object is left as it is.
                     if (Element.LinkFontAttributes.HasFlag(FontAttributes.Bold))
-                        span.IsBold = true;
+                        isBold = true;
                     markup.SetSpan(Lib.ClickableObjectHandler<object>.Build(span.LinkedObject, OnObjectSelected), start, end, SpanTypes.ExclusiveExclusive);
                 }
                 // Bold and muted are exclusive; a bold span gets no muted colour.
-                if (span.IsBold)
+                if (isBold)
                 {
                     markup.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Bold), start, end, SpanTypes.ExclusiveExclusive);
                 }
@@ -200,17 +200,17 @@ namespace Peltabex.Droid.Renderers
         private void UpdateTextColors()
         {
             Control.SetTextColor(Element.TextColor.ToAndroid());
-            // Android picks the first matching state, so StateEnabled hides the pressed colour
-            // while the view is enabled.
+            // Android picks the first matching state, so StatePressed comes first and a pressed link
+            // shows the active colour.
             int[][] states = new int[][]
                 {
-                    new int[]{Android.Resource.Attribute.StateEnabled},
-                    new int[]{Android.Resource.Attribute.StatePressed}
+                    new int[]{Android.Resource.Attribute.StatePressed},
+                    new int[]{Android.Resource.Attribute.StateEnabled}
                 };
             int[] colors = new int[]
                 {
-                    Element.LinkTextColor.ToAndroid(),
-                    Element.ActiveLinkTextColor.ToAndroid()
+                    Element.ActiveLinkTextColor.ToAndroid(),
+                    Element.LinkTextColor.ToAndroid()
                 };
             Control.SetLinkTextColor(new Android.Content.Res.ColorStateList(states, colors));
         }

@@ -17,8 +17,7 @@ namespace Peltabex.Droid.Views
                 RightMargin = 46,
                 BottomMargin = 46,
             };
-            // This is a fixed resource ID, which is only valid for the build it was taken from.
-            SetImageResource(2131165490);
+            SetImageResource(Resource.Drawable.ic_new);
         }
     }
 }

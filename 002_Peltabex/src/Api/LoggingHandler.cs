@@ -17,9 +17,8 @@ namespace Peltabex.Api
 
 		private static int GetNextRequestId()
 		{
-			// The increment is not atomic, so two requests running at the same time can get the
-			// same id.
-			return globalRequestId++;
+			// The increment is atomic, so requests running at the same time get distinct ids.
+			return System.Threading.Interlocked.Increment(ref globalRequestId) - 1;
 		}
 
 		public LoggingHandler(string name, HttpMessageHandler innerHandler) : base(innerHandler)

@@ -23,9 +23,13 @@ namespace Peltabex.Api
 		}
 
 		public ISessionCredentials Copy() {
-			// MemberwiseClone is shallow, so the copy may share its stored entries with the
-			// original.
-			return (ISessionCredentials)this.MemberwiseClone ();
+			// A new instance of the same type with its own entries, so a change to either one
+			// leaves the other as it was.
+			var copy = (SessionCredentials)Activator.CreateInstance (GetType ());
+			foreach (var pair in this) {
+				copy.Add (pair.Key, pair.Value);
+			}
+			return copy;
 		}
 
 		/// <summary>

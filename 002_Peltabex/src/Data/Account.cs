@@ -63,8 +63,8 @@ namespace Peltabex.Data
       data["subdomain"] = Subdomain;
       data["logo_url"] = LogoUrl;
 
-      // This throws when User is null, which can happen after a builder load with no User set.
-      data["user"] = User.ToJsonData(true);
+      // A builder load with no User set writes a JSON null.
+      data["user"] = User?.ToJsonData(true);
     }
 
     #endregion

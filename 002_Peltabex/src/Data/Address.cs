@@ -64,9 +64,9 @@ namespace Peltabex.Data
       return Equals(other);
     }
 
+    // Null and empty fields hash alike, as Equals treats them alike.
     public override int GetHashCode()
-      => base.GetHashCode() * 31
-       + (Street ?? string.Empty).GetHashCode() * 31
+      => (Street ?? string.Empty).GetHashCode() * 31
        + (Locality ?? string.Empty).GetHashCode() * 31
        + (Region ?? string.Empty).GetHashCode() * 31
        + (PostalCode ?? string.Empty).GetHashCode() * 31

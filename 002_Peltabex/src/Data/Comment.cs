@@ -79,8 +79,7 @@ namespace Peltabex.Data
 
     protected override void DebugAnnotations(List<string> annotations)
     {
-      // This does not call base.DebugAnnotations, unlike the other entities, so base annotations
-      // are left out here.
+      base.DebugAnnotations(annotations);
       annotations.Add($"{nameof(Body)}={Body}");
       annotations.Add($"{nameof(Timestamp)}={Timestamp.ToString()}");
       annotations.Add($"{nameof(Author)}={Author?.ToString()}");
@@ -89,10 +88,10 @@ namespace Peltabex.Data
     public bool Equals(Comment other)
     {
       if (other == null) return false;
-      // Timestamp is left out of equality but included in the hash, and IsSubmitting takes part in
-      // both.
+      // Timestamp and IsSubmitting take part in both equality and the hash.
       return base.Equals(other)
         && Equals(Author, other.Author)
+        && DateTime.Equals(Timestamp, other.Timestamp)
         && string.Equals(Body, other.Body)
         && Equals(IsSubmitting, other.IsSubmitting);
     }

@@ -69,7 +69,8 @@ namespace Peltabex.Data
 
         public override int GetHashCode()
         {
-            var hash = base.GetHashCode();
+            // Built from Type alone, as Equals compares Type alone.
+            var hash = 17;
 
             hash = hash * 31 + Type.GetHashCode();
 
@@ -174,16 +175,16 @@ namespace Peltabex.Data
                 return false;
             }
 
-            // This compares list references, so two separately loaded pick-lists with the same
-            // entries are not equal.
-            return Values.Equals(other.Values);
+            // Entries are compared in order, so two separately loaded pick-lists with the same
+            // entries are equal.
+            return System.Linq.Enumerable.SequenceEqual(Values, other.Values);
         }
 
         public override int GetHashCode()
         {
             var hash = base.GetHashCode();
 
-            hash = hash * 31 + Values.GetHashCode();
+            hash = hash * 31 + Values.Count;
 
             return hash;
         }
@@ -287,7 +288,7 @@ namespace Peltabex.Data
             return base.Equals(other) &&
                 string.Equals(Name, other.Name) &&
                 string.Equals(Label, other.Label) &&
-                Constraint.Equals(other.Constraint);
+                (Constraint ?? Constraint.Empty).Equals(other.Constraint ?? Constraint.Empty);
         }
 
         public override bool Equals(object obj)

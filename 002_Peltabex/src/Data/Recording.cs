@@ -184,11 +184,10 @@ namespace Peltabex.Data
 			data["created"] = this.CreateDate.ToUnixTimestamp();
 			data["modified"] = this.ModifyDate.ToUnixTimestamp();
 
+			// The server's total is written, whatever part of the list is loaded.
+			data["comment_count"] = this.TotalCommentCount;
 			if (this.Comments?.Count > 0)
 			{
-				// Writes the local count, not TotalCommentCount, so a partially loaded list
-				// reports fewer comments than the server holds.
-				data["comment_count"] = this.CommentCount;
 				data["comments"] = this.Comments?.ToJsonArray();
 			}
 
@@ -241,9 +240,13 @@ namespace Peltabex.Data
 			builder.Timestamp = this.Timestamp;
 			builder.CreateDate = this.CreateDate;
 			builder.ModifyDate = this.ModifyDate;
-			// Shares the same CommentList with the builder; adding a draft comment to the
-			// builder's list also changes this recording's Comments.
-			builder.Comments = this.Comments;
+			// The builder gets its own CommentList, so a draft comment added to it leaves this
+			// recording's Comments as they were.
+			builder.Comments = new CommentList();
+			foreach (var comment in this.Comments ?? CommentList.Empty)
+			{
+				builder.Comments.Add(comment);
+			}
 			builder.TotalCommentCount = this.TotalCommentCount;
 			builder.Contact = this.Contact;
 			builder.Collection = this.Collection;
@@ -298,7 +301,7 @@ namespace Peltabex.Data
 		{
 			if (other == null) return false;
 
-			// Compares CommentCount, not TotalCommentCount, yet GetHashCode includes both; the
+			// Compares both CommentCount and TotalCommentCount, as GetHashCode includes both; the
 			// list comparison is by content and order.
 			return base.Equals(other)
 				&& object.Equals(this.Author, other.Author)
@@ -308,6 +311,7 @@ namespace Peltabex.Data
 				&& DateTime.Equals(this.CreateDate, other.CreateDate)
 				&& DateTime.Equals(this.ModifyDate, other.ModifyDate)
 				&& object.Equals(this.CommentCount, other.CommentCount)
+				&& object.Equals(this.TotalCommentCount, other.TotalCommentCount)
 				&& object.Equals(this.Comments, other.Comments)
 				&& object.Equals(this.Contact, other.Contact)
 				&& object.Equals(this.Collection, other.Collection);

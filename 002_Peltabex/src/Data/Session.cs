@@ -143,9 +143,8 @@ namespace Peltabex.Data
         protected override void DebugAnnotations(List<string> annotations)
         {
             base.DebugAnnotations(annotations);
-            // Substring throws if Token is null or shorter than six characters; TruncatedToken
-            // handles short values.
-            annotations.Add("Token=" + Token.Substring(0, 6) + "****");
+            // A missing or short token is written as it is, without a throw.
+            annotations.Add("Token=" + StringHelpers.Truncate(Token, 6, "****"));
             annotations.Add("Challenge=" + (Challenge != null ? Challenge.ToString() : null));
             annotations.Add("Accounts=" + (Accounts != null ? Accounts.ToString() : null));
         }
@@ -173,18 +172,15 @@ namespace Peltabex.Data
                 return false;
             }
 
-            // GuestPass does not take part in equality here.
+            // GuestPass takes part in equality, as in the hash.
             return
                 base.Equals(other) &&
                 string.Equals(Token, other.Token) &&
+                string.Equals(GuestPass, other.GuestPass) &&
                 object.Equals(Challenge, other.Challenge) &&
                 object.Equals(Accounts, other.Accounts);
         }
 
-        /// <summary>
-        /// GuestPass is hashed even though Equals ignores it, so two equal sessions with different
-        /// guest passes hash differently.
-        /// </summary>
         public override int GetHashCode()
         {
             // Overflow in the multiply-add chain wraps instead of throwing.

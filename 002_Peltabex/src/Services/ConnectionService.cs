@@ -151,7 +151,7 @@ namespace Peltabex.Services
             // valid during the recheck.
             _stateMachine.Configure(State.VerifyConnection)
                 .SubstateOf(State.Connected)
-                .OnActivate(OnConnecting)
+                .OnEntry(OnConnecting)
                 .Permit(Trigger.ConnectFailed, State.Disconnected)
                 .Permit(Trigger.ConnectSucceeded, State.Connected)
                 .Ignore(Trigger.ConnectivityChanged);

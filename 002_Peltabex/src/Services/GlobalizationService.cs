@@ -96,6 +96,10 @@ namespace Peltabex.Services
 
         public string GetExamplePhoneNumber()
         {
+            // No example until the background configuration has set the phone util.
+            if (_util == null)
+                return null;
+
             var example = _util.GetExampleNumber(_regionCode);
             return _util.FormatInOriginalFormat(example, _regionCode);
         }

@@ -146,11 +146,14 @@ namespace Peltabex.Services
 
             // SwitchAccount goes back to Authenticating without passing through Unauthenticated.
             // The lockbox is therefore not cleared, and stays as it was if the switch fails.
+            // AuthenticationError is permitted here too, as the entry handler can throw after the
+            // machine has entered Authenticated.
             StateMachine.Configure(SessionState.Authenticated)
                 .OnEntryFromAsync(authenticationSuccessTrigger, OnEnterAuthenticatedFromSuccess)
                 .OnExit(OnExitAuthenticated)
                 .Permit(SessionTrigger.DestroySession, SessionState.Unauthenticated)
-                .Permit(SessionTrigger.SwitchAccount, SessionState.Authenticating);
+                .Permit(SessionTrigger.SwitchAccount, SessionState.Authenticating)
+                .Permit(SessionTrigger.AuthenticationError, SessionState.Unauthenticated);
 
             StateMachine.OnTransitioned((msg) =>
             {
@@ -225,7 +228,9 @@ namespace Peltabex.Services
 
         private void OnEnterUnauthenticatedFromFailure(AuthRequest request)
         {
-            ClearSession();
+            // A refused account switch keeps the stored session, for RestoreSession to return to.
+            if (request.Source != AuthRequestSource.SwitchAccount)
+                ClearSession();
             MessageHub.Publish(new AuthenticationFailureMessage(this, request.Source));
         }
 

@@ -101,7 +101,7 @@ namespace Peltabex.UI
 			}
 			var layoutView = new StackLayout {BackgroundColor = Colors.BackgroundLightColor};
 			layoutView.Children.Add (new Label { 
-				Text = "Recently Viewed Contacts",
+				Text = text,
 				TextColor = Colors.TextSecondaryOnLight,
 				Margin = new Thickness (6,8,0,0),
 				FontSize = 13,

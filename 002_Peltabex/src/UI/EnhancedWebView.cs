@@ -56,7 +56,7 @@ namespace Peltabex.UI
 		public static readonly BindableProperty AutosizeHeightProperty = BindableProperty.Create(nameof(AutosizeHeight), typeof(bool), typeof(EnhancedWebView), false, defaultBindingMode: BindingMode.OneWay);
 		public static readonly BindableProperty AutoLinkEnabledProperty = BindableProperty.Create(nameof(AutoLinkEnabled), typeof(bool), typeof(EnhancedWebView), true, defaultBindingMode: BindingMode.OneWay);
 		public static readonly BindableProperty NavigateCommandProperty = BindableProperty.Create(nameof(NavigateCommand), typeof(ICommand), typeof(EnhancedWebView), null, defaultBindingMode: BindingMode.OneWay);
-		public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(SourceProperty), typeof(EnhancedWebViewSource), typeof(EnhancedWebView), null, defaultBindingMode: BindingMode.OneWay);
+		public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(EnhancedWebViewSource), typeof(EnhancedWebView), null, defaultBindingMode: BindingMode.OneWay);
 
 		public bool AutosizeHeight {
             set { SetValue(AutosizeHeightProperty, value); }

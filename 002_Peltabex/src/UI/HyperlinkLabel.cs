@@ -322,18 +322,20 @@ namespace Peltabex.UI
             BindableProperty.Create ("LinkedObjectSelectedCommand", typeof(ICommand), typeof(HyperlinkLabel));
 
         /// <summary>
-        /// Clearing StructuredText here re-enters OnStructuredTextPropertyChanged, which clears
-        /// HtmlText only if it differs from its default; this keeps the two text sources exclusive.
+        /// A new value clears the other text source; the clearing re-enters the other handler with
+        /// null, which clears nothing, so the new text stays. This keeps the two sources exclusive.
         /// </summary>
         static void OnHtmlTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            bindable.ClearValue(HyperlinkLabel.StructuredTextProperty);
+            if (newValue != null)
+                bindable.ClearValue(HyperlinkLabel.StructuredTextProperty);
             ((HyperlinkLabel)bindable).InvalidateMeasure();
         }
 
         static void OnStructuredTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            bindable.ClearValue(HyperlinkLabel.HtmlTextProperty);
+            if (newValue != null)
+                bindable.ClearValue(HyperlinkLabel.HtmlTextProperty);
             ((HyperlinkLabel)bindable).InvalidateMeasure();
         }
 
@@ -346,12 +348,13 @@ namespace Peltabex.UI
         }
 
         /// <summary>
-        /// Marks the font cache stale only; the fonts are rebuilt the next time one is read, and
-        /// the layout is not asked to measure again.
+        /// Marks the font cache stale; the fonts are rebuilt the next time one is read, and the
+        /// layout is asked to measure again, as the text's size changes with its font.
         /// </summary>
         static void OnFontPropertyChanged (BindableObject bindable, object oldValue, object newValue)
         {
             ((HyperlinkLabel)bindable)._fontCacheStale = true;
+            ((HyperlinkLabel)bindable).InvalidateMeasure ();
         }
         #endregion
 

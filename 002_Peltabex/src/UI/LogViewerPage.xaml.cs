@@ -44,12 +44,12 @@ namespace Peltabex.UI
 			sb.Append("<style type=\"text/css\">html {-webkit-text-size-adjust: none;} body {font-family: monospace; font-size: 13 !important; white-space:nowrap;}</style>");
 			sb.Append("</head><body>");
 
-			// Each log line is added as one HTML line followed by a break; the text is not
-			// escaped.
+			// Each log line is added as one HTML line followed by a break, its text escaped so it
+			// shows as written.
 			using (var stream = await reader.ReadLogsAsync())
 			using (var str = new System.IO.StreamReader(stream)) {
 				while (!str.EndOfStream) {
-					sb.Append(str.ReadLine());
+					sb.Append(System.Net.WebUtility.HtmlEncode(str.ReadLine()));
 					sb.Append("<br />");
 				}
 			}

@@ -99,27 +99,40 @@ namespace Peltabex.UI
 			return Cancel();
 		}
 
+		/// <summary>
+		/// A save asked for while one is running does nothing, so an edit is saved once.
+		/// </summary>
 		public async Task<bool> Save()
 		{
-			if (!await AllowSave())
+			if (IsSaving)
 				return false;
-			
-			if (!await PerformSave())
-				return false;
+			IsSaving = true;
+			try
+			{
+				if (!await AllowSave())
+					return false;
 
-			SetComplete(true);
+				if (!await PerformSave())
+					return false;
 
-			if (DismissOnSave) {
-				// Inside a ModalNavigationPage the page pops or closes the modal; otherwise it
-				// pops only when it is on top of the stack.
-				if (this.Parent is ModalNavigationPage modalNav)
-					await modalNav.PopOrDismissAsync();
-				else if (this.Navigation.NavigationStack.Last() == this) {
-					await this.Navigation.PopAsync();
+				SetComplete(true);
+
+				if (DismissOnSave) {
+					// Inside a ModalNavigationPage the page pops or closes the modal; otherwise it
+					// pops only when it is on top of the stack.
+					if (this.Parent is ModalNavigationPage modalNav)
+						await modalNav.PopOrDismissAsync();
+					else if (this.Navigation.NavigationStack.Last() == this) {
+						await this.Navigation.PopAsync();
+					}
 				}
-			}
 
-			return true;
+				return true;
+			}
+			finally
+			{
+				IsSaving = false;
+			}
 		}
 
 		protected virtual Task<bool> AllowSave()

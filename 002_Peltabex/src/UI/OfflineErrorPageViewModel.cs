@@ -18,8 +18,7 @@ namespace Peltabex.UI
 
 		public OfflineErrorPageViewModel()
 		{
-			// CanExecute reads IsConnecting, but nothing here raises CanExecuteChanged when it
-			// changes.
+			// CanExecute reads IsConnecting, whose setter raises CanExecuteChanged.
 			Command = new Command(async () => await Retry(), () => !IsConnecting);
 
 			LoadModel(App.ConnectionService.Status);
@@ -50,6 +49,7 @@ namespace Peltabex.UI
                 {
                     _isConnecting = value;
                     OnPropertyChanged(nameof(IsConnecting));
+                    ((Command)Command)?.ChangeCanExecute();
                 }
             }
         }

@@ -54,11 +54,13 @@ namespace Peltabex.UI
 		public void PerformNavigateBack()
 		{
 			// Note that this cannot called ConfigureAwait(false) as it continues on the main thread and the lambda must be called on that thread
+			// A failure to go back is logged, not lost.
 			BeforeNavigateBackAsync().ContinueWith(async arg =>
 			{
 				if(arg.Result)
 					await DismissAsync();
-			}, TaskScheduler.FromCurrentSynchronizationContext());
+			}, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap()
+				.ContinueWith(arg => Logger.TraceException(arg.Exception), TaskContinuationOptions.OnlyOnFaulted);
 		}
 		
 		public static readonly BindableProperty OverrideBackButtonBehaviorProperty = BindableProperty.Create(

@@ -24,7 +24,8 @@ namespace Peltabex.UI
 		}
 
 		/// <summary>
-		/// Sources that are not refreshable, or that report CanRefresh false, are ignored.
+		/// Sources that are not refreshable are ignored; one that reports CanRefresh false stops
+		/// the spinner that the pull started.
 		/// </summary>
 		private async void Bindable_Refreshing(object sender, System.EventArgs e)
 		{
@@ -33,7 +34,10 @@ namespace Peltabex.UI
 			if (dataSource != null)
 			{
 				if (!dataSource.CanRefresh)
+				{
+					listView.IsRefreshing = false;
 					return;
+				}
 
 				listView.IsRefreshing = true;
 				try

@@ -30,10 +30,9 @@ namespace Peltabex.UI
 	        get => _searchTerm;
 	        set
 	        {
-		        // Null counts as empty; the trimmed term is compared against the stored untrimmed
-		        // one.
+		        // Null counts as empty; the trimmed term is compared against the trimmed stored one.
 		        var term = value ?? "";
-		        if (!string.Equals(term.Trim(), _searchTerm))
+		        if (!string.Equals(term.Trim(), _searchTerm?.Trim()))
 		        {
 			        // Source is captured before the term changes, so a switch between lists raises
 			        // a Source change.

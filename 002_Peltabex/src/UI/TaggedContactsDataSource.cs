@@ -44,10 +44,11 @@ namespace Peltabex.UI
 
 			try {
 				var contacts = await App.Data.Contacts.ContactsByTag(query);
-				// An empty page returns without touching HasMore; the finally block still clears
-				// IsLoading.
-				if (contacts.Count == 0) 
+				// An empty page ends the list; the finally block still clears IsLoading.
+				if (contacts.Count == 0) {
+					HasMore = false;
 					return;
+				}
 				
 				Items.BatchAdd(contacts);
 				HasMore = contacts.HasMore;

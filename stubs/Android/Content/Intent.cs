@@ -8,7 +8,7 @@ using Android.OS;
 namespace Android.Content
 {
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000 }
+    public enum ActivityFlags { GrantReadUriPermission = 0x1, NewTask = 0x10000000 }
 
     public class Intent : Java.Lang.Object
     {

@@ -50,7 +50,11 @@ namespace Android.Graphics.Drawables
 
     public class GradientDrawable : Drawable
     {
+        public enum Orientation { TopBottom, LeftRight }
+
         public int[] Colors { get; private set; }
+        public Orientation GradientOrientation { get; private set; }
         public void SetColors(int[] colors) => Colors = colors;
+        public void SetOrientation(Orientation orientation) => GradientOrientation = orientation;
     }
 }

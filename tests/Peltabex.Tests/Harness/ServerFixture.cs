@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -81,6 +83,76 @@ namespace Peltabex.Tests
         }
 
         public string Tail(int count) { lock (lines) return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - count))); }
+
+        /// <summary>Stops the server and takes its requests instead (see <see cref="HeldRequests"/>).</summary>
+        public async Task<HeldRequests> HoldRequestsAsync()
+        {
+            await StopAsync();
+            return new HeldRequests(this);
+        }
+
+        /// <summary>Port 80 while the server is stopped: each request is held until Release, then answered 500.
+        /// Disposing starts the server again (with fresh data).</summary>
+        public sealed class HeldRequests : IAsyncDisposable
+        {
+            readonly ServerFixture server;
+            readonly TcpListener listener = new TcpListener(IPAddress.IPv6Any, 80);
+            readonly TaskCompletionSource held = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            readonly List<string> requests = new List<string>();
+
+            internal HeldRequests(ServerFixture server)
+            {
+                this.server = server;
+                listener.Server.DualMode = true;
+                listener.Start();
+                _ = Task.Run(async () =>
+                {
+                    try { while (true) _ = Answer(await listener.AcceptTcpClientAsync()); }
+                    catch (Exception) { }   // the listener stopped
+                });
+            }
+
+            /// <summary>The request lines taken so far ("POST /mobile_api/recordings HTTP/1.1").</summary>
+            public string[] Requests { get { lock (requests) return requests.ToArray(); } }
+
+            /// <summary>Waits (up to 20 s) until <paramref name="count"/> requests were taken.</summary>
+            public void WaitForRequests(int count)
+            {
+                var end = DateTime.UtcNow.AddSeconds(20);
+                lock (requests)
+                    while (requests.Count < count)
+                        if (DateTime.UtcNow >= end || !Monitor.Wait(requests, end - DateTime.UtcNow)) throw new TimeoutException($"{requests.Count} of {count} requests taken");
+            }
+
+            public void Release() => held.TrySetResult();
+
+            async Task Answer(TcpClient client)
+            {
+                using (client)
+                {
+                    var stream = client.GetStream();
+                    var head = new StringBuilder();
+                    var buffer = new byte[4096];
+                    while (!head.ToString().Contains("\r\n\r\n"))
+                    {
+                        var read = await stream.ReadAsync(buffer);
+                        if (read == 0) return;
+                        head.Append(Encoding.ASCII.GetString(buffer, 0, read));
+                    }
+                    lock (requests) { requests.Add(head.ToString().Split("\r\n")[0]); Monitor.PulseAll(requests); }
+                    await held.Task;
+                    while (client.Available > 0) await stream.ReadAsync(new byte[client.Available]);   // the body, so closing sends no reset
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 500 Internal Server Error\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                }
+            }
+
+            public async ValueTask DisposeAsync()
+            {
+                Release();
+                listener.Stop();
+                await server.StartAsync();
+            }
+        }
 
         Task IAsyncLifetime.InitializeAsync() => StartAsync();
         async Task IAsyncLifetime.DisposeAsync() { await StopAsync(); File.Delete(SeedPath); }

@@ -128,8 +128,7 @@ namespace Peltabex.Data.Stores
       MessageHub.Publish(new NoteCreatedMessage(this, resultNote));
       // The contact's feed is refreshed as well, so the server result must carry a contact.
       MessageHub.Publish(new FeedForContactChangeMessage(this, resultNote.Contact));
-      // This returns the argument that was passed in, not resultNote.
-      return note;
+      return resultNote;
     }
 
     private NoteBuilder NewNoteBuilder()

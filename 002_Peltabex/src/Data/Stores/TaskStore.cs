@@ -44,6 +44,7 @@ namespace Peltabex.Data.Stores
 
     private bool _cachedGroupedTasksLoaded;
     private AsyncLock _taskCacheLock = new AsyncLock();
+    private AsyncLock _categoryCacheLock = new AsyncLock();
     private readonly ITinyMessengerHub MessageHub;
     private readonly SessionService SessionService;
     private readonly SettingsService SettingsService;
@@ -165,16 +166,18 @@ namespace Peltabex.Data.Stores
 
     public async Task<TaskCategoryList> GetCategoryList()
     {
-      // There is no lock here, so calls that overlap before loading finishes can add the same
-      // categories twice.
-      if (!_categoryCacheLoaded)
+      // The lock makes a call that overlaps a load wait for it, so the categories are added once.
+      using (await _categoryCacheLock.LockAsync())
       {
-        var uri = Client.BuildUri("tasks/categories");
-        foreach (TaskCategory c in await Client.GetEntityAsync<TaskCategoryList>(uri))
+        if (!_categoryCacheLoaded)
         {
-          _categoryCache.Add(c);
+          var uri = Client.BuildUri("tasks/categories");
+          foreach (TaskCategory c in await Client.GetEntityAsync<TaskCategoryList>(uri))
+          {
+            _categoryCache.Add(c);
+          }
+          _categoryCacheLoaded = true;
         }
-        _categoryCacheLoaded = true;
       }
       
       return _categoryCache;

@@ -247,14 +247,13 @@ namespace Peltabex.UI.ContactEditor
         }
 
         /// <summary>
-        /// With no field passed, Load receives null and reads field.Label before anything else, so
-        /// this constructor needs a field.
+        /// With no field passed, the row starts on an empty address.
         /// </summary>
         public AddressEditorCell(AddressField field = null)
         {
             PlaceholderText = "Street Address\nCity, State 12345";
 
-            Load(field);
+            Load(field ?? new AddressField { Value = Address.Empty });
 
             FieldLabel.WidthRequest = 60;
 
@@ -492,29 +491,42 @@ namespace Peltabex.UI.ContactEditor
             PresentEditorPage();
         }
 
+        private bool _editingBackground;
+
         /// <summary>
-        /// Unlike the company and address cells, this has no guard flag, so repeated focus can push
-        /// more than one editor page.
+        /// Like the company and address cells, a guard flag stops a repeated focus from pushing a
+        /// second editor page.
         /// </summary>
         private async Task PresentEditorPage()
         {
-            var navPage = this.FindParentPage()?.Navigation;
+            if (_editingBackground) return;
 
-            if (navPage != null)
+            try
             {
-                var editorPage = new EditorPage { Text = Text, Title = "Edit Background" };
+                _editingBackground = true;
 
-                await navPage.PushAsync(editorPage);
+                var navPage = this.FindParentPage()?.Navigation;
 
-                if (await editorPage.WaitForCompletion())
+                if (navPage != null)
                 {
-                    Text = editorPage.Text;
+                    var editorPage = new EditorPage { Text = Text, Title = "Edit Background" };
 
-                    BetterForceUpdateSize();
+                    await navPage.PushAsync(editorPage);
+
+                    if (await editorPage.WaitForCompletion())
+                    {
+                        Text = editorPage.Text;
+
+                        BetterForceUpdateSize();
+                    }
+
+                    // The page is popped here whether or not it was saved.
+                    await navPage.PopAsync();
                 }
-
-                // The page is popped here whether or not it was saved.
-                await navPage.PopAsync();
+            }
+            finally
+            {
+                _editingBackground = false;
             }
         }
 

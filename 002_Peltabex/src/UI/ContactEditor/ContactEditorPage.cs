@@ -116,8 +116,7 @@ namespace Peltabex.UI.ContactEditor
             root.Add(ListSection(fields.PhoneNumberFields, field => new PhoneNumberEditorCell(field), "Add Phone"));
             root.Add(ListSection(fields.EmailFields, field => new EmailEditorCell(field), "Add Email"));
             root.Add(ListSection(fields.UrlFields, field => new UrlEditorCell(field), "Add Website"));
-            // An address cell needs a field to load, so a new row starts from an empty address.
-            root.Add(ListSection(fields.AddressFields, field => new AddressEditorCell(field ?? new AddressField { Value = Address.Empty }), "Add Address"));
+            root.Add(ListSection(fields.AddressFields, field => new AddressEditorCell(field), "Add Address"));
 
             var socialSection = new TableSection();
             Add(socialSection, new TwitterFieldEditorCell(fields.TwitterField));

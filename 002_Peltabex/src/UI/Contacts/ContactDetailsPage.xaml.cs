@@ -103,6 +103,8 @@ namespace Peltabex.UI.Contacts
         private void OnViewTasks()
         {
             ListView.Footer = null;
+            // Cleared before the list is reconfigured for task rows, as on the activity tab.
+            ListView.ItemsSource = null;
 
             UI.Tasks.TaskListView.ConfigureListView(ListView);
             ListView.HasLoadingFooter = true;

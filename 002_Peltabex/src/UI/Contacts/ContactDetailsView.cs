@@ -38,6 +38,10 @@ namespace Peltabex.UI.Contacts
 
         public void LoadContact()
         {
+            // Nothing to load without a view model and its contact.
+            if (ViewModel?.Model == null)
+                return;
+
             // Rebuilding is skipped when the model hash matches the last one built; a model whose
             // hash is unchanged after an edit will not be redrawn.
             if (_loadedModelHashCode == ViewModel.Model.GetHashCode())
@@ -60,6 +64,7 @@ namespace Peltabex.UI.Contacts
             // are built.
             if (!contact.Expanded)
             {
+                _tagView.IsVisible = false;
                 return;
             }
 

@@ -96,6 +96,7 @@ namespace Peltabex.UI.Forms
             } else if (LabelStyle == FormCellLabelStyle.Vertical) {
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
                 grid.Children.Add(FieldLabel, 0, 0);
                 grid.Children.Add(FieldView, 0, 1);
             } else {

@@ -157,10 +157,13 @@ namespace Peltabex.UI.Recordings
                 .Permit(Triggers.NewComment, States.Comment)
                 .Permit(Triggers.Load, States.Load);
 
-            // Comment States
+            // Comment States. While a comment saves, the new comment and load triggers it would
+            // inherit from View are ignored, so the save's own trigger ends the state.
             _stateMachine.Configure(States.SavingComment)
                 .SubstateOf(States.View)
                 .OnEntryAsync(OnSaveComment)
+                .Ignore(Triggers.NewComment)
+                .Ignore(Triggers.Load)
                 .Permit(Triggers.SaveCommentCompleted, States.View)
                 .Permit(Triggers.SaveCommentFailed, States.Comment);
 

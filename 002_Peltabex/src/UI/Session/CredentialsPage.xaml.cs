@@ -19,8 +19,9 @@ namespace Peltabex.UI.Session
 			{
 				ViewModel.Email = login;
 				ViewModel.Password = password;
-				ViewModel.SubmitCommand.Execute(null);
-				// Submit is guarded by CanSubmit so an incomplete fill does not start a sign-in.
+				// Both are guarded by CanSubmit so an incomplete fill does not start a sign-in.
+				if (ViewModel.SubmitCommand.CanExecute(null))
+					ViewModel.SubmitCommand.Execute(null);
 				if (ViewModel.CanSubmit)
 					await ViewModel.Submit();
 			};

@@ -42,8 +42,16 @@ namespace Peltabex.UI.Session
 			// The first page is found asynchronously on the main thread while the loading page is
 			// shown.
 			DeviceExtensions.BeginInvokeOnMainThreadAsync(async () => {
-				var page = await action();
-				// With no page returned, the flow falls back to the welcome page.
+				Page page = null;
+				try
+				{
+					page = await action();
+				}
+				catch (Exception e)
+				{
+					Serilog.Log.Logger.TraceException(e);
+				}
+				// With no page returned, or an error, the flow falls back to the welcome page.
 				if (page == null)
 					page = new WelcomePage();
 				// The back button is hidden so the user cannot go back to the loading page.

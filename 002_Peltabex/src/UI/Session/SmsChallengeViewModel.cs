@@ -25,7 +25,7 @@ namespace Peltabex.UI.Session
 		bool _isRequestingCode = false;
 		/// <summary>
 		/// Empty: no complete code; CodePresent: typing; ValidatingCode: request running. A wrong
-		/// code returns to Empty.
+		/// code, or a request that fails, returns to Empty.
 		/// </summary>
 		StateMachine<States, Triggers> _stateMachine = new StateMachine<States, Triggers>(States.Empty);
 
@@ -41,7 +41,8 @@ namespace Peltabex.UI.Session
 			EnteringCode,
 			CodeEntered,
 			VerifyCode,
-			CodeValidationFailed
+			CodeValidationFailed,
+			CodeValidationError
 		}
 
 		public States CurrentState => _stateMachine.State;
@@ -85,7 +86,8 @@ namespace Peltabex.UI.Session
 			_stateMachine.Configure(States.Empty)
 						 .Permit(Triggers.EnteringCode, States.CodePresent)
 						 .OnEntry(() => OnEntryReset())
-						 .OnEntryFromAsync(Triggers.CodeValidationFailed, OnCodeValidationFailed);
+						 .OnEntryFromAsync(Triggers.CodeValidationFailed, OnCodeValidationFailed)
+						 .OnEntryFrom(Triggers.CodeValidationError, UpdateSubmissionState);
 
 			_stateMachine.Configure(States.CodePresent)
 						 .OnEntryAsync(OnEnteringCode)
@@ -95,7 +97,8 @@ namespace Peltabex.UI.Session
 			_stateMachine.Configure(States.ValidatingCode)
 						 .OnEntryAsync(OnValidatingCode)
 						 .Ignore(Triggers.EnteringCode)
-						 .Permit(Triggers.CodeValidationFailed, States.Empty);
+						 .Permit(Triggers.CodeValidationFailed, States.Empty)
+						 .Permit(Triggers.CodeValidationError, States.Empty);
 
 			_stateMachine.OnTransitioned(obj => 
 						 {
@@ -142,7 +145,20 @@ namespace Peltabex.UI.Session
 
 			using (UserDialogs.Instance.Loading())
 			{
-				var response = await App.Session.CreateSession(Model);
+				AuthResponse response;
+				try
+				{
+					response = await App.Session.CreateSession(Model);
+				}
+				catch (Exception e)
+				{
+					// A request that fails (offline, say) is shown, and the code can be entered
+					// again.
+					Logger.TraceException(e);
+					await _stateMachine.FireAsync(Triggers.CodeValidationError);
+					await App.DisplayExceptionAlert(e);
+					return;
+				}
 				// Only a failure is handled; the machine stays in ValidatingCode on success,
 				// keeping the entry disabled.
 				if (response.Status == AuthResponseStatus.Failure)
@@ -182,8 +198,11 @@ namespace Peltabex.UI.Session
 				return;
 			try {
 				_isRequestingCode = true;
+				AuthResponse response;
 				using (UserDialogs.Instance.Loading())
-					await App.Session.RequestNewChallengeCode(Model);
+					response = await App.Session.RequestNewChallengeCode(Model);
+				// The response carries the new challenge, whose ID goes with the next code.
+				Model.ChallengeId = response.PendingChallenge?.ID;
 				await App.Current.MainPage.DisplayAlert("New code sent", $"We sent a new code to your {PhoneNumberDescription}.", "OK");
 				OnEntryReset?.Invoke();
 			}
