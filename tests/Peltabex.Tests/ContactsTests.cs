@@ -190,6 +190,7 @@ namespace Peltabex.Tests
             var details = phone.WaitFor(On("Initech", "Founded 1999."));
             Assert.Contains("1 Ring St Vienna AT", details);
             Assert.Contains("Tier  big", details);
+            Assert.Contains("Work  555-0177", details);   // a local number is kept as it was
             server.WaitForRequest("PUT cont.localhost /mobile_api/contacts/cont-c5", since);
             phone.Tap("Toolbar: Edit");
             phone.WaitFor(On("Edit Company", "Tier | Big customer"));

@@ -81,12 +81,13 @@ namespace Peltabex.Services
 
         /// <summary>
         /// Storage always uses international format, so stored numbers do not depend on the device
-        /// region.
+        /// region. A number that is not valid, such as a local number without its area code, has
+        /// no international form and is stored as typed.
         /// </summary>
         public string FormatForStorage(string input)
         {
             var number = Parse(input);
-            if (number == null)
+            if (number == null || !_util.IsValidNumber(number))
             {
                 return input;
             }
